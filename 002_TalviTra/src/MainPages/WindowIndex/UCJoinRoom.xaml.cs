@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+
+using System.Windows.Interop;
+using Newtonsoft.Json;
+
+using TalviTra.Resources;
+using TalviTra.EventAggreator;
+using TalviTra.Resources.Controls.MessageBox;
+using System.Windows.Threading;
+using static TalviTra.ViewModel.VideoCtrlStateViewModel;
+using TalviTra.Command;
+using TalviTra.ViewModel;
+using TalviTra.Resources.Controls.Window;
+
+namespace TalviTra.MainPages.WindowIndex
+{
+    /// <summary>
+    /// UCJoinRoom.xaml 的交互逻辑
+    /// </summary>
+    public partial class UCJoinRoom : UserControl
+    {
+        /// <summary>
+        /// Entries line up by index with textRoomid's items, and the selected index is read
+        /// straight into this list.
+        /// </summary>
+        private List<LoginInfoConfigElement> history_roomids = new List<LoginInfoConfigElement>();
+
+        public UCJoinRoom()
+        {
+            InitializeComponent();
+        }
+
+        private void HistoryList_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+          
+            var context = this.DataContext as RoomInfoViewModel;
+
+            // SelectedIndex is -1 when nothing is selected. An index past the end of the history
+            // leaves the room id and nickname as they are.
+            if(this.textRoomid.SelectedIndex >= 0 &&
+                this.textRoomid.SelectedIndex < this.history_roomids.Count)
+            {
+                context.RoomId = this.history_roomids[this.textRoomid.SelectedIndex].RoomId;
+                context.NickName = this.history_roomids[this.textRoomid.SelectedIndex].Nickname;
+            }
+           
+        }
+
+        /// <summary>
+        /// These LostFocus handlers push the typed value into the view model once the field loses
+        /// focus.
+        /// </summary>
+        private void PART_EditableTextBox_LostFocus(object sender, RoutedEventArgs e)
+        {
+            textRoomid.GetBindingExpression(ComboBox.TextProperty).UpdateSource();
+
+
+        }
+
+        private void TextNickname_LostFocus(object sender, RoutedEventArgs e)
+        {
+            textNickname.GetBindingExpression(TextBox.TextProperty).UpdateSource();
+        }
+
+        private void TextPassword_LostFocus(object sender, RoutedEventArgs e)
+        {
+            // The password goes through the PasswordBoxAssistant attached property, not through a
+            // Text binding.
+            textPassword.GetBindingExpression(PasswordBoxAssistant.BoundPasswordProperty).UpdateSource();
+        }
+    }
+}
