@@ -3,6 +3,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.IO;
 using System.Net.Http;
+using System.Configuration;
 
 namespace VenueLogUploader
 {
@@ -12,7 +13,7 @@ namespace VenueLogUploader
     /// </summary>
     class HttpPostClient
     {
-        const string url = "http://applog.example/saveFile";
+        static readonly string url = ConfigurationManager.AppSettings["LogServiceUrl"] ?? "http://applog.example/saveFile";
 
         public static String PostLogFile(String filePath)
         {

@@ -130,7 +130,7 @@ namespace TalviTra
                         }
                             
                     });
-                    GalviRia.Instance.getCurrentVersion(ref download, ref version);
+                    GalviRia.Instance.getCurrentVersion(out download, out version);
                     (Application.Current as App).KTokenSource["getCurrentVersion"]?.Cancel();
                 }
                 catch (Exception ex)

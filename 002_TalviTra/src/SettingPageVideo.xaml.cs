@@ -221,7 +221,7 @@ namespace TalviTra
             System.IntPtr bufPtr = System.IntPtr.Zero;
             int width = 0;
             int height = 0;
-            GalviRia.Instance.getPreviewBuffer(ref bufPtr, ref width, ref height);
+            GalviRia.Instance.getPreviewBuffer(out bufPtr, out width, out height);
             if (bufPtr==System.IntPtr.Zero || width == 0 || height == 0)
             {
                 return;

@@ -150,11 +150,11 @@ namespace TalviTra
             // 2 gives a window.
             if (index < screen_count)
             {
-                SelectedType = VenueDesktopCaptureTypeCLI.VenueDesktopCaptureTypeScreen;
+                SelectedType = VenueDesktopCaptureTypeCLI.Screen;
             }
             else
             {
-                SelectedType = VenueDesktopCaptureTypeCLI.VenueDesktopCaptureTypeWindow;
+                SelectedType = VenueDesktopCaptureTypeCLI.Window;
             }
 
             if (windowListView.SelectedIndex < windowList.Count)

@@ -441,14 +441,14 @@ namespace GalviRiaCLI
             VenueSDKImport.getCurrentRoomId(ref roomid, ref len);
             return GetUtf8StringFromPtr(roomid, len);
         }
-        public void joinRoom(string roomid, string password, string username)
+        public void joinRoom(string roomid, string password, string username, bool enableAudio, bool enableVideo)
         {
             // All three strings are allocated before the call and freed right after it returns.
             // The native side must not keep these pointers past joinRoom.
             IntPtr tmp_roomid = GetPtrFromSystemString(roomid);
             IntPtr tmp_password = GetPtrFromSystemString(password);
             IntPtr tmp_username = GetPtrFromSystemString(username);
-            VenueSDKImport.joinRoom(tmp_roomid, tmp_password, tmp_username);
+            VenueSDKImport.joinRoom(tmp_roomid, tmp_password, tmp_username, enableAudio, enableVideo);
             Marshal.FreeHGlobal(tmp_roomid);
             Marshal.FreeHGlobal(tmp_password);
             Marshal.FreeHGlobal(tmp_username);
@@ -776,6 +776,27 @@ namespace GalviRiaCLI
                 onGetAudioLevel(audiolevel);
             }
         }
+        private void OnLeaveRoomCallback(int localUserID, int errorCode)
+        {
+            if (onLeaveRoom != null)
+            {
+                onLeaveRoom(localUserID, errorCode);
+            }
+        }
+        private void OnProducerScoreChangeCallback(IntPtr streamId, int len, int score)
+        {
+            if (onProducerScoreChange != null)
+            {
+                onProducerScoreChange(GetUtf8StringFromPtr(streamId, len), score);
+            }
+        }
+        private void OnConsumerScoreChangeCallback(IntPtr streamId, int len, int score)
+        {
+            if (onConsumerScoreChange != null)
+            {
+                onConsumerScoreChange(GetUtf8StringFromPtr(streamId, len), score);
+            }
+        }
 
         #region event delegates
         /// <summary>
@@ -798,6 +819,9 @@ namespace GalviRiaCLI
         private VenueSDKImport.OnMediaEnableChangeDllCallback onStartLiveCb;
         private VenueSDKImport.OnMediaEnableChangeDllCallback onStopLiveCb;
         private VenueSDKImport.OnGetAudioLevelDllCallback onGetAudioLevelCb;
+        private VenueSDKImport.OnLeaveRoomDllCallback onLeaveRoomCb;
+        private VenueSDKImport.OnScoreChangeDllCallback onProducerScoreChangeCb;
+        private VenueSDKImport.OnScoreChangeDllCallback onConsumerScoreChangeCb;
         #endregion
         /// <summary>
         /// Each delegate is stored in its field before it is registered, so no callback pointer is
@@ -835,6 +859,12 @@ namespace GalviRiaCLI
             VenueSDKImport.RegisterOnStopLive(onStopLiveCb);
             onGetAudioLevelCb = new VenueSDKImport.OnGetAudioLevelDllCallback(OnGetAudioLevelCallback);
             VenueSDKImport.RegisterOnGetAudioLevel(onGetAudioLevelCb);
+            onLeaveRoomCb = new VenueSDKImport.OnLeaveRoomDllCallback(OnLeaveRoomCallback);
+            VenueSDKImport.RegisterOnLeaveRoom(onLeaveRoomCb);
+            onProducerScoreChangeCb = new VenueSDKImport.OnScoreChangeDllCallback(OnProducerScoreChangeCallback);
+            VenueSDKImport.RegisterOnProducerScoreChange(onProducerScoreChangeCb);
+            onConsumerScoreChangeCb = new VenueSDKImport.OnScoreChangeDllCallback(OnConsumerScoreChangeCallback);
+            VenueSDKImport.RegisterOnConsumerScoreChange(onConsumerScoreChangeCb);
         }
 
         #region Public delegates
@@ -857,6 +887,9 @@ namespace GalviRiaCLI
         public OnMediaEnableChangeEvent onStartLive;
         public OnMediaEnableChangeEvent onStopLive;
         public OnGetAudioLevelEvent onGetAudioLevel;
+        public OnLeaveRoomEvent onLeaveRoom;
+        public OnScoreChangeEvent onProducerScoreChange;
+        public OnScoreChangeEvent onConsumerScoreChange;
         #endregion
 
         /// <summary>

@@ -24,4 +24,11 @@ namespace GalviRiaCLI
     public delegate void OnAudioDeviceListInitedEvent();
 
     public delegate void OnGetAudioLevelEvent(int audiolevel);
+
+    public delegate void OnLeaveRoomEvent(int localUserID, int errorCode);
+
+    /// <summary>
+    /// A media stream's quality score (0-10) changed; streamId names the stream.
+    /// </summary>
+    public delegate void OnScoreChangeEvent(string streamId, int score);
 }

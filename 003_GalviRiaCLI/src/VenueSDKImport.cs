@@ -252,7 +252,7 @@ namespace GalviRiaCLI
         public extern static void getCurrentRoomId(ref IntPtr roomid, ref int len);
 
         [DllImport(dllpathfile, CallingConvention = CallingConvention.Cdecl)]
-        public extern static void joinRoom(IntPtr roomid, IntPtr password, IntPtr username);
+        public extern static void joinRoom(IntPtr roomid, IntPtr password, IntPtr username, bool enableAudio, bool enableVideo);
 
         [DllImport(dllpathfile, CallingConvention = CallingConvention.Cdecl)]
         public extern static void connectMediaServer();
@@ -398,6 +398,15 @@ namespace GalviRiaCLI
         [DllImport(dllpathfile, CallingConvention = CallingConvention.Cdecl)]
         public extern static void RegisterOnGetAudioLevel(OnGetAudioLevelDllCallback func_callback);
 
+        [DllImport(dllpathfile, CallingConvention = CallingConvention.Cdecl)]
+        public extern static void RegisterOnLeaveRoom(OnLeaveRoomDllCallback func_callback);
+
+        [DllImport(dllpathfile, CallingConvention = CallingConvention.Cdecl)]
+        public extern static void RegisterOnProducerScoreChange(OnScoreChangeDllCallback func_callback);
+
+        [DllImport(dllpathfile, CallingConvention = CallingConvention.Cdecl)]
+        public extern static void RegisterOnConsumerScoreChange(OnScoreChangeDllCallback func_callback);
+
         ///delegates:
         //delegate calldback function:
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
@@ -437,6 +446,12 @@ namespace GalviRiaCLI
 
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         public delegate void OnGetAudioLevelDllCallback(int audiolevel);
+
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+        public delegate void OnLeaveRoomDllCallback(int localUserID, int errorCode);
+
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+        public delegate void OnScoreChangeDllCallback(IntPtr streamId, int len, int score);
 
     }
 }
