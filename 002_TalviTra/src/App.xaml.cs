@@ -34,7 +34,7 @@ namespace TalviTra
         public static TIMCommCallback TIMCommCallbackEvent_FriendshipGetFriendProfileList;
         public static TIMRecvNewMsgCallback TIMRecvNewMsgCallbackEvent;
 
-        private LoginWindow loginWindow;
+        internal LoginWindow loginWindow;
 
 
         [DllImport("user32.dll", CharSet = CharSet.Auto, ExactSpelling = true)]

@@ -15,10 +15,7 @@ using System.Windows.Shapes;
 using GalviRiaCLI;
 using TalviTra.Command;
 using TalviTra.MainPages;
-using TalviTra.Models;
-using TalviTra.Utils;
 using TalviTra.ViewModel;
-using VenueSDK;
 
 namespace TalviTra
 {

@@ -5,18 +5,12 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
-using MahApps.Metro.Controls;
 using TalviTra.Command;
-using TalviTra.Common;
 using TalviTra.Resources.Controls.CButton;
-using TalviTra.Resources.Controls.CMediaElement;
-using TalviTra.Resources.Controls.VolumeIndicator;
 using System.Timers;
 using System.Threading;
 using GalviRiaCLI;
 using System.Windows.Resources;
-using TalviTra.Resources.Controls.CMessageBox;
-using MahApps.Metro.IconPacks;
 
 namespace TalviTra
 {

@@ -8,7 +8,6 @@ using System.Threading;
 using System.Windows.Input;
 using System.Threading.Tasks;
 using TalviTra.Resources.Controls.CButton;
-using Src.Util;
 
 namespace TalviTra
 {

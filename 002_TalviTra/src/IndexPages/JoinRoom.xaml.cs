@@ -9,7 +9,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using GalviRiaCLI;
 using TalviTra.Commons;
-using TalviTra.Avatar;
 using System.Windows.Interop;
 using TalviTra.Command;
 using System.Threading;
@@ -60,7 +59,7 @@ namespace TalviTra.IndexPages
 
                 if (String.IsNullOrEmpty(textRoomid.Text))
                 {
-                    var textbox = textRoomid.GetVisualDescendent<TextBox>();
+                    var textbox = textRoomid.GetVisualChild<TextBox>();
                     textbox.Focus();
                 }
                 else

@@ -9,7 +9,6 @@ using System.Windows.Input;
 using System.Windows.Navigation;
 using GalviRiaCLI;
 using TalviTra.Commons;
-using TalviTra.Avatar;
 using System.Windows.Interop;
 using TalviTra.Command;
 using System.Security.Cryptography;
@@ -80,7 +79,7 @@ namespace TalviTra.IndexPages
                     System.Threading.Tasks.Task.Run(() => TaskLoginIM(identify));
 
                     ((App)App.Current).mainwindow.Show();
-                    ((App)App.Current).loginwindow.Close();
+                    ((App)App.Current).loginWindow.Close();
                     NavigationService.RemoveBackEntry();
                     NavigationService.Navigate(new JoinRoom());
                 });

@@ -1,5 +1,3 @@
-using MahApps.Metro.Controls;
-using MahApps.Metro.Controls.Dialogs;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,7 +36,7 @@ namespace TalviTra.Login
 
             // The view model must be set before initHistoryList, because selecting index 0 there
             // raises HistoryList_SelectionChanged, which writes into this DataContext.
-            this.DataContext = new LoginPageJoinViewModel();
+            this.DataContext = new RoomInfoViewModel();
 
             GalviRia venue = GalviRia.Instance;
             // The handler hands its work to the Dispatcher, so the event may be raised on a non-UI
@@ -63,14 +61,14 @@ namespace TalviTra.Login
                 // initHistoryList.
                 if (!String.IsNullOrEmpty((Application.Current as App).Protocal_roomid))
                 {
-                    (this.DataContext as LoginPageJoinViewModel).RoomId = (Application.Current as App).Protocal_roomid;
+                    (this.DataContext as RoomInfoViewModel).RoomId = (Application.Current as App).Protocal_roomid;
                 }
 
                 if (String.IsNullOrEmpty(textRoomid.Text))
                 {
                     // The ComboBox is Focusable="False" in XAML, so focus has to go to its inner
                     // editable TextBox.
-                    this.textRoomid.GetVisualDescendent<TextBox>().Focus();
+                    this.textRoomid.GetVisualChild<TextBox>().Focus();
                 }
                 else
                 {
@@ -106,11 +104,11 @@ namespace TalviTra.Login
                 !(textRoomidBindingExpression.HasError && textRoomidBindingExpression.HasValidationError) &&
                 !(passwordBindingExpression.HasError && passwordBindingExpression.HasValidationError);
 
-            LoginPageJoinViewModel viewModel;
+            RoomInfoViewModel viewModel;
             var bindingsOK = false;
             if (validationOK)
             {
-                viewModel = this.DataContext as LoginPageJoinViewModel;
+                viewModel = this.DataContext as RoomInfoViewModel;
                 bindingsOK = !(String.IsNullOrEmpty(viewModel.RoomId) || String.IsNullOrEmpty(viewModel.RoomPassword) || String.IsNullOrEmpty(viewModel.NickName));
             }
 
@@ -277,7 +275,7 @@ namespace TalviTra.Login
 
         private void HistoryList_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            LoginPageJoinViewModel viewModel = (this.DataContext as LoginPageJoinViewModel);
+            RoomInfoViewModel viewModel = (this.DataContext as RoomInfoViewModel);
             // SelectedIndex is -1 when the typed text matches no item.
             if ((textRoomid.SelectedIndex >= 0) && (textRoomid.SelectedIndex < history_roomids.Count))
             {

@@ -137,7 +137,7 @@ namespace TalviTra.MainPages
         private void Listbox01_Loaded(object sender, RoutedEventArgs e)
         {
             // Border_NewMember's height comes from listbox01's desired height and the border's
-            // Tag, combined by MultiplyConverter1.
+            // Tag, combined by MultiplyConverter.
             MultiBinding mb = new MultiBinding();
 
             // DesiredSize raises no change notification. The height is re-read only when the
@@ -151,7 +151,7 @@ namespace TalviTra.MainPages
             mb.Bindings.Add(b1);
             mb.Bindings.Add(b2);
 
-            mb.Converter = new MultiplyConverter1();
+            mb.Converter = new MultiplyConverter();
             
             this.Border_NewMember.SetBinding(FrameworkElement.HeightProperty, mb);
 
@@ -182,7 +182,7 @@ namespace TalviTra.MainPages
             mb.Bindings.Add(b1);
             mb.Bindings.Add(b2);
 
-            mb.Converter = new MultiplyConverter1();
+            mb.Converter = new MultiplyConverter();
 
             this.Border_NewMember1.SetBinding(FrameworkElement.HeightProperty, mb);
         }

@@ -58,4 +58,14 @@ namespace Standard
         ABM_WINDOWPOSCHANGED = 9,
         ABM_SETSTATE = 10
     }
+    /// <summary>
+    /// Mirrors the Win32 RECT: the edges in device pixels.
+    /// </summary>
+    struct RECT
+    {
+        public int Left;
+        public int Top;
+        public int Right;
+        public int Bottom;
+    }
 }

@@ -9,13 +9,9 @@ using System.Windows.Interop;
 using Newtonsoft.Json;
 
 using TalviTra.Resources;
-using TalviTra.EventAggreator;
-using TalviTra.Resources.Controls.MessageBox;
 using System.Windows.Threading;
-using static TalviTra.ViewModel.VideoCtrlStateViewModel;
 using TalviTra.Command;
 using TalviTra.ViewModel;
-using TalviTra.Resources.Controls.Window;
 
 namespace TalviTra.MainPages.WindowIndex
 {

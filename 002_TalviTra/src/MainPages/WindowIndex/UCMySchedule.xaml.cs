@@ -109,13 +109,13 @@ namespace TalviTra.MainPages.WindowIndex
 
         /// <summary>
         /// GetDefaultView returns the view shared by every control bound to this same collection,
-        /// so the FirstChar grouping shows in all of them.
+        /// so the GroupText grouping shows in all of them.
         /// </summary>
         private void Lv_Loaded(object sender, RoutedEventArgs e)
         {
             //添加分组
             CollectionView view = (CollectionView)CollectionViewSource.GetDefaultView(Lv.ItemsSource);
-            PropertyGroupDescription groupDescription = new PropertyGroupDescription("FirstChar");
+            PropertyGroupDescription groupDescription = new PropertyGroupDescription("GroupText");
             view.GroupDescriptions.Add(groupDescription);
         }
 

@@ -105,6 +105,28 @@ namespace TalviTra.Resources.Converter
     }
 
     /// <summary>
+    /// A value converter that XAML can use inline as a markup extension.
+    /// </summary>
+    [MarkupExtensionReturnType(typeof(MarkupConverter))]
+    public abstract class MarkupConverter : MarkupExtension, IValueConverter
+    {
+        protected abstract object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture);
+        protected abstract object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture);
+        public override object ProvideValue(IServiceProvider serviceProvider)
+        {
+            return this;
+        }
+        object IValueConverter.Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            return Convert(value, targetType, parameter, culture);
+        }
+        object IValueConverter.ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            return ConvertBack(value, targetType, parameter, culture);
+        }
+    }
+
+    /// <summary>
     /// Null To UnsetValue
     /// </summary>
     public class NullToUnsetValueConverter : MarkupConverter

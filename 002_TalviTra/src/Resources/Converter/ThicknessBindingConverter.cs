@@ -3,8 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Markup;
-using TalviTra.Resources.Styles.KeyboardTracker;
-using Screens;
 
 namespace TalviTra.Resources.Converter
 { 

@@ -5,7 +5,7 @@ using System.Windows.Markup;
 
 namespace TalviTra.Resources.TemplateSelector
 {
-    public class MessageTemplateSelectorpublic : DataTemplateSelector
+    public class MessageTemplateSelector : DataTemplateSelector
     {
         ResourceDictionary res;
         public override DataTemplate SelectTemplate(object item, DependencyObject container)

@@ -252,12 +252,8 @@ namespace TalviTra.Resources.Controls.CButton
         public static readonly DependencyProperty TheAlterImageSourceProperty = DependencyProperty.RegisterAttached("TheAlterImageSource", typeof(System.Windows.Media.ImageSource), typeof(Parameter), new PropertyMetadata(null));
         public static readonly DependencyProperty TheCommandProperty = DependencyProperty.RegisterAttached("TheCommand", typeof(ICommand), typeof(Parameter), new PropertyMetadata(null));
         public static readonly DependencyProperty TheStateProperty = DependencyProperty.RegisterAttached("TheState", typeof(string), typeof(Parameter), null);
-        /// <summary>
-        /// The Color properties are registered with a null default, so WPF itself supplies
-        /// default(Color) instead.
-        /// </summary>
-        public static readonly DependencyProperty BackgroundProperty = DependencyProperty.RegisterAttached("Background", typeof(Color), typeof(Parameter), new PropertyMetadata(null));
-        public static readonly DependencyProperty BackgroundAlterProperty = DependencyProperty.RegisterAttached("BackgroundAlter", typeof(Color), typeof(Parameter), new PropertyMetadata(null));
+        public static readonly DependencyProperty BackgroundProperty = DependencyProperty.RegisterAttached("Background", typeof(Color), typeof(Parameter), new PropertyMetadata(Colors.Transparent));
+        public static readonly DependencyProperty BackgroundAlterProperty = DependencyProperty.RegisterAttached("BackgroundAlter", typeof(Color), typeof(Parameter), new PropertyMetadata(Colors.Transparent));
 
         public static Color GetBackgroundAlter(DependencyObject obj)
         {

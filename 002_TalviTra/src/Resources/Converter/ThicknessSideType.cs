@@ -1,0 +1,13 @@
+namespace TalviTra.Resources.Converter
+{
+    /// <summary>
+    /// One side of a Thickness.
+    /// </summary>
+    public enum ThicknessSideType
+    {
+        Left,
+        Top,
+        Right,
+        Bottom
+    }
+}
