@@ -90,8 +90,7 @@ namespace TalviTra
 
             try
             {
-                var hardwareAccelerate = true;
-                SettingManager.ReadSetting("HardwareAccelerate", true);
+                var hardwareAccelerate = SettingManager.ReadSetting("HardwareAccelerate", true);
                 if (!hardwareAccelerate)
                 {
                     RenderOptions.ProcessRenderMode = System.Windows.Interop.RenderMode.SoftwareOnly;

@@ -18,7 +18,7 @@ namespace TalviTra
         }
 
         /// <summary>
-        /// Only slots 1 (audio) and 2 (video) are filled.
+        /// One slot per tab: common, audio, video, stats, feedback, policy.
         /// </summary>
         private Page[] tabPages = new Page[6];
 
@@ -89,6 +89,31 @@ namespace TalviTra
                 tabPages[2].IsEnabled = true;
                 contentPanel.Content = tabPages[2];
             }
+            else if (tabradio0.IsChecked == true)
+            {
+                ShowPage(0, () => new SettingPageCommon());
+            }
+            else if (tabradio3.IsChecked == true)
+            {
+                ShowPage(3, () => new SettingPageStats());
+            }
+            else if (tabradio4.IsChecked == true)
+            {
+                ShowPage(4, () => new SettingPageFeedback());
+            }
+            else if (tabradio5.IsChecked == true)
+            {
+                ShowPage(5, () => new SettingPagePolicy());
+            }
+        }
+
+        private void ShowPage(int index, Func<Page> create)
+        {
+            if (tabPages[index] == null)
+            {
+                tabPages[index] = create();
+            }
+            contentPanel.Content = tabPages[index];
         }
 
     }

@@ -132,6 +132,13 @@ static Hub *find_hub(const char *sid, const char *media)
 
 static Hub *self_hub(void) { return find_hub(session_id.s, "video"); }
 
+/* The local user's screen share: a hub of its own, with a session id of its own. */
+static Hub *find_share(void)
+{
+    for (int i = 0; i < hub_count; i++) if (hubs[i].self && hubs[i].share) return &hubs[i];
+    return NULL;
+}
+
 /* Lays the hubs out by the current layout: 0 grid, 1 speaker (anchor large, the rest in a
  * column on the right), 2 picture in picture (anchor full, the rest small along the bottom). */
 static void relayout(void)
@@ -292,7 +299,17 @@ static void set_camera(int i)
 }
 
 void setCurrentDevice(const char *name) { int i = cam_index(name); if (i >= 0) set_camera(i); }
-void switchCamera(void) { set_camera((cur_cam + 1) % 2); }
+/* Opens the device chosen with setCurrentDevice at the current resolution. */
+void switchCamera(void)
+{
+    LOCK();
+    if (preview_on && (preview_w != cur_res.width || preview_h != cur_res.height)) {
+        free(preview_buf);
+        preview_w = cur_res.width; preview_h = cur_res.height;
+        preview_buf = calloc((size_t)preview_w * preview_h, 4);
+    }
+    UNLOCK();
+}
 void setCurrentResolution(SizeAPI *r) { LOCK(); if (r && supported(cur_cam, *r)) cur_res = *r; UNLOCK(); }
 void setAudioInputIndex(uint16_t i) { if (i < 2) in_index = i; }
 void setAudioOutputIndex(uint16_t i) { if (i < 2) out_index = i; }
@@ -529,10 +546,12 @@ void connectScreenShare(int type, void *source)
 {
     LOCK();
     Hub *self = self_hub();
-    if (!self || !valid_source(type, (intptr_t)source) || hub_count >= MAXHUB || find_hub(session_id.s, "share_screen")) { UNLOCK(); return; }
+    if (!self || !valid_source(type, (intptr_t)source) || hub_count >= MAXHUB || find_share()) { UNLOCK(); return; }
     Hub *h = &hubs[hub_count++];
+    char sid[600];
     memset(h, 0, sizeof *h);
-    h->sid = session_id; put(&h->media, "share_screen"); h->nick = nick_name;
+    snprintf(sid, sizeof sid, "%s-share", session_id.s);
+    put(&h->sid, sid); put(&h->media, "share_screen"); h->nick = nick_name;
     h->share = 1; h->self = 1; h->video = 1;
     for (int i = 0; i < hub_count; i++) hubs[i].anchor = &hubs[i] == h;
     share_type = type; share_source = (int)(intptr_t)source;
@@ -551,12 +570,12 @@ void switchScreenSource(int type, void *source)
     if (ok) raise_locations();
 }
 
-int isScreenConnected(void) { return find_hub(session_id.s, "share_screen") != NULL; }
+int isScreenConnected(void) { return find_share() != NULL; }
 
 void stopScreenShare(void)
 {
     LOCK();
-    Hub *h = find_hub(session_id.s, "share_screen");
+    Hub *h = find_share();
     if (h) {
         int i = (int)(h - hubs);
         memmove(&hubs[i], &hubs[i + 1], sizeof(Hub) * (size_t)(hub_count - i - 1));

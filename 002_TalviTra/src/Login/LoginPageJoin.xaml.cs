@@ -8,6 +8,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using GalviRiaCLI;
 using TalviTra.Command;
+using TalviTra.ViewModel;
 
 namespace TalviTra.Login
 {
