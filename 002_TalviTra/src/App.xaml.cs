@@ -257,11 +257,11 @@ namespace TalviTra
                             m.Display();
                             m.initLayoutMenu();
                         }
-                        else
+                        else if (mainwindow == null)
                         {
                             m.Close();
                             // Declining the login ends the app without the restart in
-                            // Application_Exit.
+                            // Application_Exit; the account flow (mainwindow set) goes on.
                             needRestart = false;
                             Current?.Shutdown();
                         }

@@ -1,4 +1,6 @@
 using System.Windows;
+using TalviTra.MainPages;
+using TalviTra.ViewModel;
 
 namespace TalviTra
 {
@@ -19,6 +21,29 @@ namespace TalviTra
         private void Setting_Click(object sender, RoutedEventArgs e)
         {
             new SettingWindow { Owner = this }.ShowDialog();
+        }
+
+        /// <summary>
+        /// The home window; its join dialog joins through this window's join page, so both share
+        /// the page's room view model.
+        /// </summary>
+        private void Home_Click(object sender, RoutedEventArgs e)
+        {
+            var app = Application.Current as App;
+            app.mainPagesContainer = new MainPagesContainer { DataContext = new PermisViewModel { RoomInfo = (loginFrame.Content as FrameworkElement).DataContext as RoomInfoViewModel } };
+            app.mainPagesContainer.Show();
+        }
+
+        /// <summary>
+        /// The account window: signing in there leads to its own join page and the main window it
+        /// shows.
+        /// </summary>
+        private void Account_Click(object sender, RoutedEventArgs e)
+        {
+            var app = Application.Current as App;
+            app.mainwindow = new MainWindow();
+            app.indexWindow = new Index { DataContext = new PermisViewModel() };
+            app.indexWindow.Show();
         }
     }
 }

@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.Net;
 using System.Runtime.Serialization.Json;
@@ -16,7 +17,7 @@ namespace TalviTra.Commons
         /// <summary>
         /// 域名
         /// </summary>
-        public const string host = "https://api-1.meeting-service.example/app/v1";
+        public static readonly string host = ConfigurationManager.AppSettings["ApiHost"] ?? "https://api-1.meeting-service.example/app/v1";
 
         
 
@@ -91,6 +92,11 @@ namespace TalviTra.Commons
         /// </summary>
         public const string updateAvatar = "/user/updateAvatar";
 
+        /// <summary>
+        /// /im/idGenerate
+        /// </summary>
+        public const string idGenerate = "/im/idGenerate";
+
 
 
     }
@@ -121,7 +127,7 @@ namespace TalviTra.Commons
             newStream.Close();
 
             WebResponse response = request.GetResponse();
-            // The cast holds because host uses https.
+            // The cast holds for the http and https hosts.
             Console.WriteLine(((HttpWebResponse)response).StatusDescription);
 
             string strResult = "";

@@ -13,6 +13,7 @@ using System.Windows.Interop;
 using TalviTra.Command;
 using System.Security.Cryptography;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using TalviTra.IM;
 
 namespace TalviTra.IndexPages
@@ -63,16 +64,16 @@ namespace TalviTra.IndexPages
             });
                 this.Dispatcher.Invoke(() =>
                 {
-                    if ((int)r["code"] != 0)
+                    if (Convert.ToInt32(r["code"]) != 0)
                     {
                         MessageBox.Show((string)r["msg"]);
                         return;
                     }
-                    vm.UserRead((module.UserAuth.TokenKeepResp)r["data"]);
+                    vm.UserRead(((JObject)r["data"]).ToObject<module.UserAuth.TokenKeepResp>());
 
                     var api = APIFactory<IVenueClient>.GetAPIFromConfig();
                     var idreq = new module.IMModule.IdGenerateReq() {
-                        username = (r["data"] as module.UserAuth.TokenKeepResp).username
+                        username = ((JObject)r["data"]).ToObject<module.UserAuth.TokenKeepResp>().username
                     };
                     var idr = api.IdGenerate(idreq);
                     String identify = idr.data;

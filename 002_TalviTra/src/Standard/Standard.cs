@@ -59,8 +59,9 @@ namespace Standard
         ABM_SETSTATE = 10
     }
     /// <summary>
-    /// Mirrors the Win32 RECT: the edges in device pixels.
+    /// Mirrors the Win32 RECT: the edges in device pixels, filled by native calls.
     /// </summary>
+#pragma warning disable 0649
     struct RECT
     {
         public int Left;
@@ -68,4 +69,5 @@ namespace Standard
         public int Right;
         public int Bottom;
     }
+#pragma warning restore 0649
 }

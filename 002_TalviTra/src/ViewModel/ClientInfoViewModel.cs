@@ -62,5 +62,13 @@ namespace TalviTra.ViewModel
                 UpdateProper(ref isAgree, value);
             }
         }
+    
+        /// <summary>
+        /// Takes what the sign-in answer says about the user.
+        /// </summary>
+        public void UserRead(module.UserAuth.TokenKeepResp user)
+        {
+            PhoneNo = user.username;
+        }
     }
 }

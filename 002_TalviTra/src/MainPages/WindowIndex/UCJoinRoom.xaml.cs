@@ -29,6 +29,8 @@ namespace TalviTra.MainPages.WindowIndex
         public UCJoinRoom()
         {
             InitializeComponent();
+            history_roomids = SettingManager.ReadLoginInfos();
+            textRoomid.ItemsSource = history_roomids.Select(x => x.RoomId).ToList();
         }
 
         private void HistoryList_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -68,6 +70,21 @@ namespace TalviTra.MainPages.WindowIndex
             // The password goes through the PasswordBoxAssistant attached property, not through a
             // Text binding.
             textPassword.GetBindingExpression(PasswordBoxAssistant.BoundPasswordProperty).UpdateSource();
+        }
+
+        /// <summary>
+        /// Joins through the login window's join page, which shares this view model (see
+        /// LoginWindow.Home_Click) and ends in the main window in the room.
+        /// </summary>
+        private void ButtonJoin_Click(object sender, RoutedEventArgs e)
+        {
+            textRoomid.GetBindingExpression(ComboBox.TextProperty).UpdateSource();
+            textPassword.GetBindingExpression(PasswordBoxAssistant.BoundPasswordProperty).UpdateSource();
+            textNickname.GetBindingExpression(TextBox.TextProperty).UpdateSource();
+            var app = Application.Current as App;
+            Window.GetWindow(this).Close();
+            MainWindowCommand.JoinRoom.Execute(null, app.loginWindow.loginFrame.Content as IInputElement);
+            Dispatcher.BeginInvoke(new Action(() => app.mainPagesContainer?.Close()));
         }
     }
 }
