@@ -1,6 +1,8 @@
 // STAND-IN: serves, on 127.0.0.1, the outside web services the program talks to, so that it can
-// run here. Today that is the log service (LogService.cs) that VenueLogUploader posts to.
-// Usage: VenueServices.exe <port> <folder>   (the folder receives the uploaded files)
+// run here: the log service that VenueLogUploader posts to (LogService.cs) and the meeting web
+// service that TalviTra's account pages call (MeetingService.cs).
+// Usage: VenueServices.exe <port> <folder>   (the folder receives the uploaded log files; the
+// meeting service answers under any prefix, e.g. http://127.0.0.1:<port>/app/v1/user/login)
 using System;
 using System.Net;
 using System.Text;
@@ -28,14 +30,14 @@ namespace VenueServices
             var listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             listener.Start();
-            var logService = new LogService(folder);
-            listener.BeginGetContext(OnContext, Tuple.Create(listener, logService));
+            var services = Tuple.Create(listener, new LogService(folder), new MeetingService());
+            listener.BeginGetContext(OnContext, services);
             return listener;
         }
 
         static void OnContext(IAsyncResult ar)
         {
-            var state = (Tuple<HttpListener, LogService>)ar.AsyncState;
+            var state = (Tuple<HttpListener, LogService, MeetingService>)ar.AsyncState;
             HttpListenerContext context;
             try
             {
@@ -48,6 +50,16 @@ namespace VenueServices
             if (context.Request.HttpMethod == "POST" && context.Request.Url.AbsolutePath == "/saveFile")
             {
                 status = state.Item2.SaveFile(context.Request, out reply);
+            }
+            else if (context.Request.HttpMethod == "POST")
+            {
+                string request = new System.IO.StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
+                string answer = state.Item3.Handle(context.Request.Url.AbsolutePath, request);
+                if (answer != null)
+                {
+                    status = 200;
+                    reply = answer;
+                }
             }
             byte[] body = Encoding.UTF8.GetBytes(reply);
             context.Response.StatusCode = status;
