@@ -47,7 +47,6 @@ namespace TalviTra
             CommandBindings.Add(new CommandBinding(MainWindowCommand.ToggleUserContent, ToggleUserContentHandler, CanToggleUserContent));
             CommandBindings.Add(new CommandBinding(MainWindowCommand.ToggleChatContent, ToggleChatContentHandler, CanToggleChatContent));
             CommandBindings.Add(new CommandBinding(MainWindowCommand.PopRightPanelItem, (s, e) => PopOut(e.Parameter as FrameworkElement)));
-            CommandBindings.Add(new CommandBinding(MainWindowCommand.RestoreRightPanelItem, (s, e) => DockBack(e.Parameter as FrameworkElement)));
             CommandBindings.Add(new CommandBinding(MainWindowCommand.CloseRightPanelItem, (s, e) => ClosePanel(e.Parameter as FrameworkElement)));
             CommandBindings.Add(new CommandBinding(MainWindowCommand.ToggleFullScreen, (s, e) => ToggleFullScreen()));
             CommandBindings.Add(new CommandBinding(MainWindowCommand.CommandExit, (s, e) => Close()));
@@ -152,11 +151,13 @@ namespace TalviTra
             vm.LayoutDropDownItems.Clear();
             List<VenueSceneLayoutTypeCLI> layouts = GalviRia.Instance.getLayoutTypes();
             int current = layouts.FindIndex(l => l.type == GalviRia.Instance.getCurrentLayout());
+            // The group's header comes first, so a layout's item follows at its index + 1.
             AddGroup(vm.LayoutDropDownItems, "选择布局", layouts.Select(l => l.name).ToList(), current, i =>
             {
                 GalviRia.Instance.changeLayout(layouts[i].type);
+                vm.SelectedLayoutItem = vm.LayoutDropDownItems[i + 1];
             });
-            vm.SelectedLayoutItem = current >= 0 ? vm.LayoutDropDownItems[current] : null;
+            vm.SelectedLayoutItem = current >= 0 ? vm.LayoutDropDownItems[current + 1] : null;
         }
 
         /// <summary>
@@ -174,10 +175,6 @@ namespace TalviTra
                     foreach (var other in items.OfType<CustomsizeMenuItem>().Where(x => x.GroupName == group))
                     {
                         other.IsChecked = other == item;
-                    }
-                    if (group == "选择布局")
-                    {
-                        vm.SelectedLayoutItem = item;
                     }
                     choose(item.ItemIndex);
                 };
@@ -407,10 +404,16 @@ namespace TalviTra
             }
             else if (!PopWindows.ContainsKey(name))
             {
-                var window = new Window { Title = panel is SideChatView ? "聊天消息" : "用户列表", Width = 320, Height = 560, Content = panel, DataContext = vm, Topmost = true };
+                var dock = new Button { Content = "停靠到主窗口" };
+                dock.Click += (s, e) => DockBack(panel);
+                var content = new DockPanel();
+                DockPanel.SetDock(dock, Dock.Top);
+                content.Children.Add(dock);
+                content.Children.Add(panel);
+                var window = new Window { Title = panel is SideChatView ? "聊天消息" : "用户列表", Width = 320, Height = 560, Content = content, DataContext = vm, Topmost = true };
                 window.Closed += (s, e) =>
                 {
-                    window.Content = null;
+                    content.Children.Remove(panel);
                     PopWindows.Remove(name);
                     if (!(panel as IDockControl).IsDocked)
                     {

@@ -38,27 +38,18 @@ namespace VenueServices
                 {
                     return passwords.ContainsKey(mobile ?? "") ? SendCode(mobile) : Answer("404", "该手机号未注册");
                 }
-                if (path.EndsWith("/user/register"))
+                if (path.EndsWith("/user/register") || path.EndsWith("/user/findPwd"))
                 {
                     if (!UseCode(mobile, (string)req["code"]))
                     {
                         return Answer("400", "验证码错误");
                     }
                     passwords[mobile] = (string)req["password"];
-                    return Answer("200", "注册成功");
+                    return Answer("200", path.EndsWith("/user/register") ? "注册成功" : "密码已重置");
                 }
                 if (path.EndsWith("/user/mobileLogin"))
                 {
                     return UseCode(mobile, (string)req["code"]) ? Answer("200", "登录成功") : Answer("400", "验证码错误");
-                }
-                if (path.EndsWith("/user/findPwd"))
-                {
-                    if (!UseCode(mobile, (string)req["code"]))
-                    {
-                        return Answer("400", "验证码错误");
-                    }
-                    passwords[mobile] = (string)req["password"];
-                    return Answer("200", "密码已重置");
                 }
                 if (path.EndsWith("/im/idGenerate"))
                 {
