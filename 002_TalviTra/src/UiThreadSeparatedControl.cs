@@ -19,6 +19,7 @@ namespace TalviTra
         private readonly HostVisual hostVisual = new HostVisual();
         private Dispatcher renderDispatcher;
         private RenderImage image;
+        private Size size;
 
         public UiThreadSeparatedControl()
         {
@@ -76,8 +77,12 @@ namespace TalviTra
             renderDispatcher?.BeginInvoke(new Action(PrintContent), DispatcherPriority.Render);
         }
 
-        private void Layout(Size size)
+        /// <summary>
+        /// Nothing lays out a tree under a VisualTarget, so the image is laid out here.
+        /// </summary>
+        private void Layout(Size newSize)
         {
+            size = newSize;
             image.Measure(size);
             image.Arrange(new Rect(size));
         }
@@ -99,6 +104,7 @@ namespace TalviTra
                 writableBitmap = new WriteableBitmap(width, height, 96, 96, PixelFormats.Bgr32, null);
                 image.Source = writableBitmap;
                 RenderOptions.SetBitmapScalingMode(writableBitmap, BitmapScalingMode.LowQuality);
+                Layout(size);
             }
             writableBitmap.Lock();
             NativeHelper.CopyMemory(writableBitmap.BackBuffer, bufPtr, width * height * 4);
