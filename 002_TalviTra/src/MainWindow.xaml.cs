@@ -95,7 +95,6 @@ namespace TalviTra
         {
             vm.RoomNumber = GalviRia.Instance.getRoomId();
             vm.SessionId = GalviRia.Instance.getSessionId();
-            vm.UserRole = GalviRia.Instance.getRole();
             Title = "会议号: " + vm.RoomNumber;
             Instance_onUpdateLocations();
             (vm.PanelItems["SideChatView"] as SideChatView).EnterRoom();
