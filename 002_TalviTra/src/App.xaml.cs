@@ -257,13 +257,21 @@ namespace TalviTra
                             m.Display();
                             m.initLayoutMenu();
                         }
-                        else if (mainwindow == null)
+                        else
                         {
-                            m.Close();
+                            // The account flow's join page may have closed it already.
+                            if (Current.Windows.Cast<Window>().Contains(m))
+                            {
+                                m.Close();
+                            }
                             // Declining the login ends the app without the restart in
-                            // Application_Exit; the account flow (mainwindow set) goes on.
-                            needRestart = false;
-                            Current?.Shutdown();
+                            // Application_Exit; the account flow (mainwindow set) goes on
+                            // with its own main window.
+                            if (mainwindow == null)
+                            {
+                                needRestart = false;
+                                Current?.Shutdown();
+                            }
                         }
                     }
                     catch (Exception ex)

@@ -64,7 +64,7 @@ namespace TalviTra
         {
             base.OnClosed(args);
 
-            if (Application.Current.Windows.Cast<Window>().Any(x => x.GetType() == typeof(MainPagesContainer) && x.GetType() == typeof(Index)) == false)
+            if (Application.Current.Windows.Cast<Window>().Any(x => x.GetType() == typeof(MainPagesContainer) || x.GetType() == typeof(Index)) == false)
             {
                 if ((Application.Current as App).mainwindow != null)
                 {

@@ -41,7 +41,7 @@ namespace TalviTra
         private void Account_Click(object sender, RoutedEventArgs e)
         {
             var app = Application.Current as App;
-            app.mainwindow = new MainWindow();
+            app.mainwindow = app.mainwindow ?? new MainWindow();
             app.indexWindow = new Index { DataContext = new PermisViewModel() };
             app.indexWindow.Show();
         }

@@ -52,7 +52,6 @@ namespace TalviTra
             CommandBindings.Add(new CommandBinding(MainWindowCommand.CommandExit, (s, e) => Close()));
             CommandBindings.Add(new CommandBinding(MainWindowCommand.StartShareScreen, (s, e) => StartShareScreenHandler()));
             CommandBindings.Add(new CommandBinding(MainWindowCommand.StopShareScreen, (s, e) => ShareBarWindow?.Close()));
-            GalviRia.Instance.onCheckStartScreen += Instance_onCheckStartScreen;
 
             // Tiles and labels are laid out again once the window has stopped resizing.
             videoCanvas.SizeChanged += (s, e) =>
@@ -89,10 +88,12 @@ namespace TalviTra
         }
 
         /// <summary>
-        /// Shows the room once it is joined and the media server connected.
+        /// Shows the room once it is joined and the media server connected. Only the window in
+        /// the room answers the share check.
         /// </summary>
         public void Display()
         {
+            GalviRia.Instance.onCheckStartScreen += Instance_onCheckStartScreen;
             vm.RoomNumber = GalviRia.Instance.getRoomId();
             vm.SessionId = GalviRia.Instance.getSessionId();
             Title = "会议号: " + vm.RoomNumber;

@@ -68,7 +68,7 @@ namespace TalviTra.IndexPages
                             {
                                 this.Dispatcher.Invoke(() =>
                                 {
-                                    MessageBox.Show("注册成功");
+                                    MessageBox.Show("密码重置成功");
                                 });
                             }
                             else

@@ -54,9 +54,10 @@ namespace TalviTra.IndexPages
 
         private void LoginHandler(object sender, ExecutedRoutedEventArgs e)
         {
+            // The view model is read here, on the UI thread that owns it.
+            var vm = this.DataContext as ViewModel.ClientInfoViewModel;
             System.Threading.Tasks.Task.Run(() =>
             {
-                var vm = this.DataContext as ViewModel.ClientInfoViewModel;
                 var r = Commons.WebRequestHelper.PostJson("/user/login", new Dictionary<string, object>()
             {
                 { "username" ,vm.PhoneNo},

@@ -43,6 +43,8 @@ namespace TalviTra.Login
             // The handler hands its work to the Dispatcher, so the event may be raised on a non-UI
             // thread.
             venue.onJoinRoom += Instance_onJoinRoom;           
+            // The page answers joins only while its login window is open.
+            this.Loaded += (s, e) => Window.GetWindow(this).Closed += (w, a) => venue.onJoinRoom -= Instance_onJoinRoom;
             initHistoryList();
 
             String assemblyVer = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();

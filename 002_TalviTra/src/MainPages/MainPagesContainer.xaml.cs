@@ -120,6 +120,9 @@ namespace TalviTra.MainPages
         {
             this.Hide();
 
+            // Signing in there shows the main window that its join page then takes into the room,
+            // as for the account window opened from the login window.
+            (System.Windows.Application.Current as App).mainwindow = (System.Windows.Application.Current as App).mainwindow ?? new MainWindow();
             (System.Windows.Application.Current as App).indexWindow = new Index();
             (System.Windows.Application.Current as App).indexWindow.Show();
 
@@ -135,7 +138,7 @@ namespace TalviTra.MainPages
             base.OnClosed(args);
 
             if (!Application.Current.Windows.Cast<Window>().Any(x => {
-               return x.GetType()  == typeof(MainPagesContainer)&& x.GetType() == typeof(Index); }))
+               return x.GetType()  == typeof(MainPagesContainer)|| x.GetType() == typeof(Index); }))
             {
                 if ((System.Windows.Application.Current as App).mainwindow != null) {
                     (System.Windows.Application.Current as App).mainwindow.Close();
