@@ -574,8 +574,9 @@ namespace TalviTra
         {
             WindowStartupLocation = WindowStartupLocation.Manual;
             // Centres the bar horizontally on the primary screen: a 600 wide bar on a 1920 screen
-            // gets Left 660. The vertical position is left as set in the markup.
-            Left = (SystemParameters.PrimaryScreenWidth - Width) / 2;
+            // gets Left 660. The vertical position is left as set in the markup. The bar sizes to
+            // its content, so its width is the one layout gave it.
+            Left = (SystemParameters.PrimaryScreenWidth - ActualWidth) / 2;
         }
 
         protected override void OnStateChanged(EventArgs e)

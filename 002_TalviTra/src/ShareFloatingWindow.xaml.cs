@@ -216,6 +216,8 @@ namespace TalviTra
         {
             if (e.ClickCount == 2)
             {
+                // The main window is hidden while sharing.
+                this.Owner.Show();
                 this.Owner.WindowState = WindowState.Normal;
             }
         }
