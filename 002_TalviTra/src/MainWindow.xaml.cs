@@ -94,6 +94,11 @@ namespace TalviTra
         public void Display()
         {
             GalviRia.Instance.onCheckStartScreen += Instance_onCheckStartScreen;
+            // The menus were built before the join: built again, they tick the devices saved in
+            // the settings, and the engine takes those.
+            initAudioMenu();
+            initDeviceMenu();
+            UseCheckedDevices();
             vm.RoomNumber = GalviRia.Instance.getRoomId();
             vm.SessionId = GalviRia.Instance.getSessionId();
             Title = "会议号: " + vm.RoomNumber;
@@ -158,6 +163,37 @@ namespace TalviTra
                 vm.SelectedLayoutItem = vm.LayoutDropDownItems[i + 1];
             });
             vm.SelectedLayoutItem = current >= 0 ? vm.LayoutDropDownItems[current + 1] : null;
+        }
+
+        /// <summary>
+        /// Sends the devices and resolution that the menus tick to the engine.
+        /// </summary>
+        private void UseCheckedDevices()
+        {
+            Func<IEnumerable<FrameworkElement>, string, int> ticked = (items, group) =>
+                items.OfType<CustomsizeMenuItem>().FirstOrDefault(x => x.GroupName == group && x.IsChecked)?.ItemIndex ?? -1;
+            int audioIn = ticked(vm.AudioDropDownItems, "选择音频输入");
+            int audioOut = ticked(vm.AudioDropDownItems, "选择播放设备");
+            int camera = ticked(vm.CamDropDownItems, "选择摄像头");
+            int resolution = ticked(vm.CamDropDownItems, "选择分辨率");
+            if (audioIn >= 0)
+            {
+                GalviRia.Instance.setAudioInputIndex((ushort)audioIn);
+            }
+            if (audioOut >= 0)
+            {
+                GalviRia.Instance.setAudioOutputIndex((ushort)audioOut);
+            }
+            if (camera >= 0)
+            {
+                string device = GalviRia.Instance.getDeviceNames()[camera];
+                GalviRia.Instance.setCurrentDevice(device);
+                if (resolution >= 0)
+                {
+                    GalviRia.Instance.setCurrentResolution(GalviRia.Instance.getDeviceSupportedResolution(device)[resolution]);
+                }
+                GalviRia.Instance.switchCamera();
+            }
         }
 
         /// <summary>

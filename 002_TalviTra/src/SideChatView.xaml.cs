@@ -51,10 +51,13 @@ namespace TalviTra
 
         private void OnGetRoomMessages(List<string> msgList)
         {
+            // The history goes before the lines already shown, such as the join of this user.
             Dispatcher.InvokeAsync(() =>
             {
-                messages.Clear();
-                msgList.ForEach(messages.Add);
+                for (int i = 0; i < msgList.Count; i++)
+                {
+                    messages.Insert(i, msgList[i]);
+                }
             });
         }
 

@@ -124,6 +124,8 @@ namespace TalviTra.IndexPages
                 nickname == null || (nickname.Equals("")))
             {
                 roomid = password = nickname = "";
+                ring.Visibility = Visibility.Collapsed;
+                buttonJoin.IsEnabled = true;
                 MessageBox.Show("请填好登录信息，不能留空。", "确认", MessageBoxButton.OK);
                 return;
             }

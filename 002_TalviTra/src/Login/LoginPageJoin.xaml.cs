@@ -60,11 +60,15 @@ namespace TalviTra.Login
             // to the first empty field, in the order room id, password, nickname.
             this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Loaded, new Action(() =>
             {
-                // A room id supplied through App overrides the history entry selected in
-                // initHistoryList.
+                // A room id and password supplied through App override the history entry
+                // selected in initHistoryList.
                 if (!String.IsNullOrEmpty((Application.Current as App).Protocal_roomid))
                 {
                     (this.DataContext as RoomInfoViewModel).RoomId = (Application.Current as App).Protocal_roomid;
+                }
+                if (!String.IsNullOrEmpty((Application.Current as App).Protocal_password))
+                {
+                    (this.DataContext as RoomInfoViewModel).RoomPassword = (Application.Current as App).Protocal_password;
                 }
 
                 if (String.IsNullOrEmpty(textRoomid.Text))
@@ -140,6 +144,8 @@ namespace TalviTra.Login
             if (roomid == null || roomid == "" || password == null || password == "" || nickname == null || nickname == "")
             {
                 roomid = password = nickname = "";
+                ring.Visibility = System.Windows.Visibility.Hidden;
+                buttonJoin.IsEnabled = true;
                 MessageBox.Show("请填好登录信息，不能留空。", "确认", MessageBoxButton.OK);
 
             }
