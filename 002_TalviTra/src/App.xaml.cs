@@ -259,11 +259,7 @@ namespace TalviTra
                         }
                         else
                         {
-                            // The account flow's join page may have closed it already.
-                            if (Current.Windows.Cast<Window>().Contains(m))
-                            {
-                                m.Close();
-                            }
+                            m.Close();
                             // Declining the login ends the app without the restart in
                             // Application_Exit; the account flow (mainwindow set) goes on
                             // with its own main window.
