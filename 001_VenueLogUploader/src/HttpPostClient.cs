@@ -17,36 +17,40 @@ namespace VenueLogUploader
 
         public static String PostLogFile(String filePath)
         {
-            HttpClient client = new HttpClient();
-            MultipartFormDataContent form = new MultipartFormDataContent();
-            form.Add(new StringContent("windows"), "device");
+            using (HttpClient client = new HttpClient())
+            using (MultipartFormDataContent form = new MultipartFormDataContent())
+            using (FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read))
+            {
+                form.Add(new StringContent("windows"), "device");
 
-            FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
-            byte[] buffer = new byte[fs.Length];
-            // A single Read may return fewer bytes than requested; a file of over 2 GB overflows
-            // the int cast.
-            int actualLen = fs.Read(buffer, 0, (int)(fs.Length));
+                byte[] buffer = new byte[fs.Length];
+                // A single Read may return fewer bytes than requested; a file of over 2 GB overflows
+                // the int cast.
+                int actualLen = fs.Read(buffer, 0, (int)(fs.Length));
 
-            // An empty file is not uploaded and yields an empty string.
-            if (actualLen == 0) { return ""; }
+                // An empty file is not uploaded and yields an empty string.
+                if (actualLen == 0) { return ""; }
 
-            form.Add(new ByteArrayContent(buffer), "files", "logfile.txt");
-            String respStr = client.PostAsync(url, form).Result.Content.ReadAsStringAsync().Result;
-            return respStr;
+                form.Add(new ByteArrayContent(buffer), "files", "logfile.txt");
+                String respStr = client.PostAsync(url, form).Result.Content.ReadAsStringAsync().Result;
+                return respStr;
+            }
         }
 
         public static String PostLogFile2(String filePath)
         {
-            HttpClient client = new HttpClient();
-            MultipartFormDataContent form = new MultipartFormDataContent();
-            form.Add(new StringContent("windows"), "device");
+            using (HttpClient client = new HttpClient())
+            using (MultipartFormDataContent form = new MultipartFormDataContent())
+            {
+                form.Add(new StringContent("windows"), "device");
 
-            FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
-            // The stream is read while the request is sent, so the file is never held whole in
-            // memory.
-            form.Add(new StreamContent(fs), "files", "logfile.txt");
-            String respStr = client.PostAsync(url, form).Result.Content.ReadAsStringAsync().Result;
-            return respStr;
+                FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
+                // The stream is read while the request is sent, so the file is never held whole in
+                // memory; disposing the form disposes its stream content and the file with it.
+                form.Add(new StreamContent(fs), "files", "logfile.txt");
+                String respStr = client.PostAsync(url, form).Result.Content.ReadAsStringAsync().Result;
+                return respStr;
+            }
         }
     }
 }

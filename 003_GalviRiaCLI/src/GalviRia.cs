@@ -130,14 +130,13 @@ namespace GalviRiaCLI
             };
         }
         /// <summary>
-        /// Reads len UTF-16 chars and turns them back into their bytes. Only the first len of those
-        /// bytes are decoded as UTF-8. For len 5 that reads 10 bytes and decodes bytes 0 to 4, so
-        /// len counts UTF-8 bytes in the native buffer, not characters.
+        /// Copies the len bytes of the native buffer and decodes them as UTF-8, so len counts
+        /// UTF-8 bytes in the native buffer, not characters.
         /// </summary>
         private static string GetUtf8StringFromPtr(IntPtr ptr, int len)
         {
-            string result = Marshal.PtrToStringUni(ptr, len);//返回的是系统Unicode编码
-            byte[] ret = Encoding.Unicode.GetBytes(result);
+            byte[] ret = new byte[len];
+            Marshal.Copy(ptr, ret, 0, len);
             return Encoding.UTF8.GetString(ret, 0, len);//返回UTF-8编码
         }
         /// <summary>
@@ -216,7 +215,9 @@ namespace GalviRiaCLI
         {
             IntPtr buffer = IntPtr.Zero;
             int len = 0;
-            VenueSDKImport.getDeviceSupportedResolution(GetPtrFromSystemString(devicename), ref len, ref buffer);
+            IntPtr tmp_devicename = GetPtrFromSystemString(devicename);
+            VenueSDKImport.getDeviceSupportedResolution(tmp_devicename, ref len, ref buffer);
+            Marshal.FreeHGlobal(tmp_devicename);
             List<Size> sizeList = new List<Size>();
             for (int i = 0; i < len; ++i)
             {
@@ -230,7 +231,9 @@ namespace GalviRiaCLI
 
         public void setCurrentDevice(string device_name)
         {
-            VenueSDKImport.setCurrentDevice(GetPtrFromSystemString(device_name));
+            IntPtr tmp_device_name = GetPtrFromSystemString(device_name);
+            VenueSDKImport.setCurrentDevice(tmp_device_name);
+            Marshal.FreeHGlobal(tmp_device_name);
         }
 
         /// <summary>
@@ -948,7 +951,10 @@ namespace GalviRiaCLI
                 bmp = new Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
                 // Copies from the monitor's own origin, so secondary screens at negative or offset
                 // desktop coordinates are captured from where they actually sit.
-                Graphics.FromImage(bmp).CopyFromScreen(screen.Bounds.X, screen.Bounds.Y, 0, 0, new System.Drawing.Size(width, height), CopyPixelOperation.SourceCopy);
+                using (Graphics gfxBmp = Graphics.FromImage(bmp))
+                {
+                    gfxBmp.CopyFromScreen(screen.Bounds.X, screen.Bounds.Y, 0, 0, new System.Drawing.Size(width, height), CopyPixelOperation.SourceCopy);
+                }
             }
             catch (Exception)
             {

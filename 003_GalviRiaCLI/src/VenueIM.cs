@@ -62,36 +62,30 @@ namespace GalviRiaCLI
         }
 
         /// <summary>
-        /// This reads the pointer as UTF-16 and turns it back into the same bytes, so the UTF-8
-        /// bytes the native side wrote come through unchanged. It stops at the first zero byte.
+        /// This copies the UTF-8 bytes the native side wrote, so they come through unchanged. It
+        /// stops at the first zero byte.
         /// </summary>
         private static System.String GetUtf8StringFromPtr(IntPtr ptr)
         {
-            string unicodeString = System.Runtime.InteropServices.Marshal.PtrToStringUni(ptr);
-            // Convert to a byte array
-            byte[] unicodeBytes = System.Text.Encoding.Unicode.GetBytes(unicodeString);
             // NULL-terminator
-            int utf8len = Array.IndexOf(unicodeBytes, (byte)0);
-            // If no zero byte is found, the whole reinterpreted buffer is decoded.
-            if (utf8len < 0)
+            int utf8len = 0;
+            while (System.Runtime.InteropServices.Marshal.ReadByte(ptr, utf8len) != 0)
             {
-                utf8len = unicodeBytes.Length;
+                utf8len++;
             }
-            // utf8
-            return System.Text.Encoding.UTF8.GetString(unicodeBytes, 0, utf8len);
+            return GetUtf8StringFromPtr(ptr, utf8len);
         }
 
         /// <summary>
-        /// len counts bytes. PtrToStringUni reads len UTF-16 units, which is 2*len bytes, and only
-        /// the first len of those bytes are decoded as UTF-8.
+        /// len counts bytes: exactly len bytes are copied and decoded as UTF-8.
         /// </summary>
         private static System.String GetUtf8StringFromPtr(IntPtr ptr, int len)
         {
-            string unicodeString = System.Runtime.InteropServices.Marshal.PtrToStringUni(ptr, len);
-            // Convert to a byte array
-            byte[] unicodeBytes = System.Text.Encoding.Unicode.GetBytes(unicodeString);
+            // Copy to a byte array
+            byte[] utf8Bytes = new byte[len];
+            System.Runtime.InteropServices.Marshal.Copy(ptr, utf8Bytes, 0, len);
             // utf8
-            return System.Text.Encoding.UTF8.GetString(unicodeBytes, 0, len);
+            return System.Text.Encoding.UTF8.GetString(utf8Bytes, 0, len);
         }
 
         private static IntPtr GetPtrFromSystemString(string str)

@@ -67,6 +67,9 @@ namespace GalviRiaCLI.Tests
             Assert.Equal("host", venue.getRole());
             Assert.StartsWith("session-", venue.getSessionId());
             Assert.StartsWith("user-", venue.getUserId());
+            // a nickname whose UTF-8 bytes do not pair up into UTF-16 units
+            venue.joinRoom("880012", "pw", "aسارة", true, true);
+            Assert.Equal("aسارة", venue.getNickName());
         }
 
         [Fact]
@@ -200,6 +203,11 @@ namespace GalviRiaCLI.Tests
             Assert.Equal("你好，会议", received);
             im.GetRoomMessages(1);
             Assert.Equal(new[] { "你好，会议" }, history);
+            // an odd number of UTF-8 bytes, read by length and up to the terminator
+            Assert.True(im.SendTextMessage("aمرحبا", true));
+            Assert.Equal("aمرحبا", received);
+            im.GetRoomMessages(1);
+            Assert.Equal(new[] { "aمرحبا" }, history);
             im.LeaveRoom();
         }
     }

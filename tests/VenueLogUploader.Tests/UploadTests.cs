@@ -48,6 +48,13 @@ namespace VenueLogUploader.Tests
             string reply = output.ToString().Trim();
             Assert.Equal("windows", (string)JObject.Parse(reply)["device"]);
             Assert.Equal(File.ReadAllBytes(path), Stored(reply));
+            Released(path);
+        }
+
+        /// <summary>The upload lets go of the log, so the client can write it again.</summary>
+        static void Released(string path)
+        {
+            new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
         }
 
         [Fact]
@@ -63,14 +70,17 @@ namespace VenueLogUploader.Tests
             string reply = HttpPostClient.PostLogFile2(path);
             Assert.Equal(300 * 1024, (int)JObject.Parse(reply)["bytes"]);
             Assert.Equal(File.ReadAllBytes(path), Stored(reply));
+            Released(path);
         }
 
         [Fact]
         public void EmptyFileIsNotUploaded()
         {
             int before = Directory.GetFiles(service.Folder).Length;
-            Assert.Equal("", HttpPostClient.PostLogFile(WriteLog(0)));
+            string path = WriteLog(0);
+            Assert.Equal("", HttpPostClient.PostLogFile(path));
             Assert.Equal(before, Directory.GetFiles(service.Folder).Length);
+            Released(path);
         }
     }
 }
