@@ -2,6 +2,7 @@ using GalviRiaCLI;
 using TalviTra.IM;
 using TalviTra.MainPages;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
@@ -25,8 +26,8 @@ namespace TalviTra
         /// Per-operation watchdog state: a token source to cancel and a count of 100 ms ticks, both
         /// under the same key.
         /// </summary>
-        internal Dictionary<string, CancellationTokenSource> KTokenSource = new Dictionary<string, CancellationTokenSource>();
-        internal Dictionary<string, int> KTokenSourceCounter = new Dictionary<string, int>();
+        internal IDictionary<string, CancellationTokenSource> KTokenSource = new ConcurrentDictionary<string, CancellationTokenSource>();
+        internal IDictionary<string, int> KTokenSourceCounter = new ConcurrentDictionary<string, int>();
         private const string appKey = "your-appKey";
         private const string appSecret = "your-appSecret";
 
@@ -181,8 +182,8 @@ namespace TalviTra
             m.initDeviceMenu();
 
             var app = Current as App;
-            // The login dialog is created once and reused across calls.
-            if (app.loginWindow == null)
+            // The login dialog is reused across calls until it has been closed.
+            if (app.loginWindow == null || app.loginWindow.IsClosed)
             {
                 app.loginWindow = new LoginWindow();
             }
@@ -205,7 +206,7 @@ namespace TalviTra
                         StartWaiting(key);
                         // Skipped when the volume task has already cancelled the source, which is
                         // the normal finish.
-                        if (!(Current as App).KTokenSource[key].IsCancellationRequested)
+                        if ((Current as App).KTokenSource.ContainsKey(key) && !(Current as App).KTokenSource[key].IsCancellationRequested)
                         {
                             (Current as App).KTokenSource[key].Cancel();
                             (Current as App).KTokenSource.Remove(key);
@@ -216,7 +217,7 @@ namespace TalviTra
                     GalviRia.Instance.setAudioInVolume(inVolume);
                     double outVolume = SettingManager.ReadSetting("AudioOutVolumue", 0.5);
                     GalviRia.Instance.setAudioOutVolume(outVolume);
-                    (Current as App).KTokenSource[key]?.Cancel();
+                    if ((Current as App).KTokenSource.TryGetValue(key, out var source)) source.Cancel();
                 }
                 catch (Exception ex)
                 {
@@ -387,7 +388,7 @@ namespace TalviTra
             if (!cancelExitTokenSource.IsCancellationRequested)
             {
                 cancelExitTokenSource.Cancel();
-                App.Current.Shutdown();
+                App.Current.Dispatcher.Invoke(() => App.Current.Shutdown());
             }
         }
     }

@@ -57,7 +57,7 @@ namespace TalviTra
                    userhub.audioEnable = !userhub.audioEnable;
                });
                // The local flag is already flipped when this runs; if the call throws, the flag is
-               // not restored, and only the error is logged.
+               // restored and the error is logged.
                try
                {
                    GalviRiaCLI.GalviRia.Instance.setVoiceEnable(userhub, vcl);
@@ -65,7 +65,7 @@ namespace TalviTra
                catch (Exception error)
                {
                    (System.Windows.Application.Current as App).Dispatcher.InvokeAsync(
-                       () => { App.LogError(error, null); }
+                       () => { userhub.audioEnable = !vcl; App.LogError(error, null); }
                        );
                }
 
@@ -113,8 +113,9 @@ namespace TalviTra
                    }
                    catch (Exception ex)
                    {
+                       // The flag flipped above is restored, since the change was not applied.
                        (System.Windows.Application.Current as App).Dispatcher.InvokeAsync(
-                       () => { App.LogError(ex, null); }
+                       () => { userhub.videoEnable = !vdl; App.LogError(ex, null); }
                        );
                    }
 

@@ -116,7 +116,7 @@ namespace TalviTra
                     Task.Run(() =>
                     {
                         App.StartWaiting(key, 30);
-                        if (!(Application.Current as App).KTokenSource[key].IsCancellationRequested)
+                        if ((Application.Current as App).KTokenSource.ContainsKey(key) && !(Application.Current as App).KTokenSource[key].IsCancellationRequested)
                         {
                             (Application.Current as App).KTokenSource[key].Cancel();
                             (Application.Current as App).KTokenSource.Remove(key);
@@ -128,7 +128,7 @@ namespace TalviTra
                             
                     });
                     GalviRia.Instance.getCurrentVersion(out download, out version);
-                    (Application.Current as App).KTokenSource["getCurrentVersion"]?.Cancel();
+                    if ((Application.Current as App).KTokenSource.TryGetValue("getCurrentVersion", out var source)) source.Cancel();
                 }
                 catch (Exception ex)
                 {

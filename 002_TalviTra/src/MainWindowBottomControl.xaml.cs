@@ -24,11 +24,22 @@ namespace TalviTra
             InitializeComponent();
 
             // These SDK events arrive on non-UI threads. Each handler marshals back through
-            // Dispatcher.InvokeAsync before touching bindings or windows.
-            GalviRia.Instance.onAudioEnableChange += Instance_onAudioEnableChange;
-            GalviRia.Instance.onVideoEnableChange += Instance_onVideoEnableChange;
-            GalviRia.Instance.onStartLive += Instance_onStartLive;
-            GalviRia.Instance.onStopLive += Instance_onStopLive;
+            // Dispatcher.InvokeAsync before touching bindings or windows. The bar listens only
+            // while its window shows it, so a closed main window no longer answers them.
+            Loaded += (s, e) =>
+            {
+                GalviRia.Instance.onAudioEnableChange += Instance_onAudioEnableChange;
+                GalviRia.Instance.onVideoEnableChange += Instance_onVideoEnableChange;
+                GalviRia.Instance.onStartLive += Instance_onStartLive;
+                GalviRia.Instance.onStopLive += Instance_onStopLive;
+            };
+            Unloaded += (s, e) =>
+            {
+                GalviRia.Instance.onAudioEnableChange -= Instance_onAudioEnableChange;
+                GalviRia.Instance.onVideoEnableChange -= Instance_onVideoEnableChange;
+                GalviRia.Instance.onStartLive -= Instance_onStartLive;
+                GalviRia.Instance.onStopLive -= Instance_onStopLive;
+            };
 
             #region UI功能命令绑定
             // Each media command follows the same pattern. It registers a cancellation source
@@ -66,7 +77,7 @@ namespace TalviTra
                                 // here. Otherwise the call is treated as timed out: the source is
                                 // cancelled and removed, and the timeout is logged on the UI
                                 // thread.
-                                if (!(Application.Current as App)
+                                if ((Application.Current as App).KTokenSource.ContainsKey(key) && !(Application.Current as App)
                                 .KTokenSource[key]
                                 .IsCancellationRequested)
                                 {
@@ -93,8 +104,8 @@ namespace TalviTra
                             {
                                 GalviRia.Instance.setVoiceEnable(false);
 
-                                (Application.Current as App)
-                                .KTokenSource[key].Cancel();
+                                if ((Application.Current as App)
+                                .KTokenSource.TryGetValue(key, out var source)) source.Cancel();
                             }
                             catch(Exception e)
                             {
@@ -120,7 +131,7 @@ namespace TalviTra
                                     btn_audio_toggle.IsEnabled = false;
                                 });
                                 App.StartWaiting(key);
-                                if (!(Application.Current as App)
+                                if ((Application.Current as App).KTokenSource.ContainsKey(key) && !(Application.Current as App)
                                 .KTokenSource[key]
                                 .IsCancellationRequested)
                                 {
@@ -142,8 +153,8 @@ namespace TalviTra
 
                             GalviRia.Instance.setVoiceEnable(true);
 
-                            (Application.Current as App)
-                                .KTokenSource[key].Cancel();
+                            if ((Application.Current as App)
+                                .KTokenSource.TryGetValue(key, out var source)) source.Cancel();
 
                         }
                         catch(Exception e)
@@ -170,7 +181,7 @@ namespace TalviTra
                             // button while the call is pending.
                             Task.Run(() => {
                                 App.StartWaiting(key);
-                                // This is the only watcher that checks ContainsKey first. Without
+                                // Like every watcher, this one checks ContainsKey first. Without
                                 // that check, the indexer throws if the key was already removed.
                                 if ((Application.Current as App).KTokenSource.ContainsKey(key) && !(Application.Current as App)
                                 .KTokenSource[key]
@@ -191,8 +202,8 @@ namespace TalviTra
 
                                 GalviRia.Instance.setVideoEnable(false);
 
-                                (Application.Current as App)
-                                    .KTokenSource[key].Cancel();
+                                if ((Application.Current as App)
+                                    .KTokenSource.TryGetValue(key, out var source)) source.Cancel();
                             }
                         catch(Exception e)
                             {
@@ -214,7 +225,7 @@ namespace TalviTra
                             .KTokenSourceCounter[key] = 0;
                             Task.Run(() => {
                                 App.StartWaiting(key);
-                                if (!(Application.Current as App)
+                                if ((Application.Current as App).KTokenSource.ContainsKey(key) && !(Application.Current as App)
                                 .KTokenSource[key]
                                 .IsCancellationRequested)
                                 {
@@ -233,8 +244,8 @@ namespace TalviTra
 
                                 GalviRia.Instance.setVideoEnable(true);
 
-                                (Application.Current as App)
-                                    .KTokenSource[key].Cancel();
+                                if ((Application.Current as App)
+                                    .KTokenSource.TryGetValue(key, out var source)) source.Cancel();
 
                             }
                         catch(Exception e)
@@ -268,7 +279,7 @@ namespace TalviTra
                                 .KTokenSourceCounter[key] = 0;
                                 Task.Run(() => {
                                     App.StartWaiting(key);
-                                    if (!(Application.Current as App)
+                                    if ((Application.Current as App).KTokenSource.ContainsKey(key) && !(Application.Current as App)
                                     .KTokenSource[key]
                                     .IsCancellationRequested)
                                     {
@@ -301,8 +312,8 @@ namespace TalviTra
                                         GalviRia.Instance.stopLive();
                                         Dispatcher.InvokeAsync(() => { return vm.ToggleLiveChatState = "开始直播"; });
                                     }
-                                    (Application.Current as App)
-                                    .KTokenSource[key].Cancel();
+                                    if ((Application.Current as App)
+                                    .KTokenSource.TryGetValue(key, out var source)) source.Cancel();
                                 }
                                 catch (Exception e)
                                 {

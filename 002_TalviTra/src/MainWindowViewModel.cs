@@ -141,7 +141,7 @@ namespace TalviTra
 
         public bool IsRenderingImage
         {
-            get { return isRenderingImage = true; }
+            get { return isRenderingImage; }
             set { UpdateProper(ref isRenderingImage, value); }
         }
 

@@ -22,7 +22,7 @@ namespace TalviTra
 
         /// <summary>
         /// Three seconds after the text loads, the window starts a one-second fade to transparent,
-        /// which itself waits one more second before running.
+        /// which itself waits one more second before running; the window closes once it has faded.
         /// </summary>
         private void TextBlock_Loaded(object sender, RoutedEventArgs e)
         {
@@ -40,7 +40,7 @@ namespace TalviTra
                     BeginAnimation(OpacityProperty, null);
                     BeginAnimation(OpacityProperty, doubleAnimation);
                 });
-            }).ContinueWith(t =>
+            }).ContinueWith(t => Task.Delay(2000)).Unwrap().ContinueWith(t =>
             {
                 Dispatcher.Invoke(() =>
                 {

@@ -66,8 +66,8 @@ namespace TalviTra
             speakerSlider.Value = audioOutVolume * 10;
 
             // One intensity event drives both meters; the handler routes it by which test is
-            // running.
-            GalviRia.Instance.onAudioInPreviewIntense += Instance_onAudioInPreviewIntense;
+            // running. The page listens only while it is shown.
+            this.Loaded += (s, e) => GalviRia.Instance.onAudioInPreviewIntense += Instance_onAudioInPreviewIntense;
         }
 
         /// <summary>
@@ -78,6 +78,7 @@ namespace TalviTra
         {
             stopMicrophoneTest();
             stopSpeakerTest();
+            GalviRia.Instance.onAudioInPreviewIntense -= Instance_onAudioInPreviewIntense;
             SettingManager.AddUpdateAppSettings("AudioInputIndex", microphoneCombo.SelectedIndex.ToString());
             SettingManager.AddUpdateAppSettings("AudioInputVolume", (microphoneSlider.Value / 10).ToString());
 

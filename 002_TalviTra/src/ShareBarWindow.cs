@@ -190,7 +190,7 @@ namespace TalviTra
                                 // is treated as timed out: the token is cancelled, removed and a
                                 // timeout is logged.
                                 App.StartWaiting(key, 30);
-                                if (!(Application.Current as App).KTokenSource[key].IsCancellationRequested)
+                                if ((Application.Current as App).KTokenSource.ContainsKey(key) && !(Application.Current as App).KTokenSource[key].IsCancellationRequested)
                                 {
                                     (Application.Current as App).KTokenSource[key].Cancel();
                                     (Application.Current as App).KTokenSource.Remove(key);
@@ -214,7 +214,7 @@ namespace TalviTra
                                 // throws, the token stays live and the timeout is logged as well
                                 // as the error.
                                 GalviRiaCLI.GalviRia.Instance.setVoiceEnable(false);
-                                (Application.Current as App).KTokenSource[key].Cancel();
+                                if ((Application.Current as App).KTokenSource.TryGetValue(key, out var source)) source.Cancel();
                             }
                             catch (Exception ex)
                             {
@@ -245,7 +245,7 @@ namespace TalviTra
                             Task.Run(() =>
                             {
                                 App.StartWaiting(key, 30);
-                                if (!(Application.Current as App).KTokenSource[key].IsCancellationRequested)
+                                if ((Application.Current as App).KTokenSource.ContainsKey(key) && !(Application.Current as App).KTokenSource[key].IsCancellationRequested)
                                 {
                                     (Application.Current as App).KTokenSource[key].Cancel();
                                     (Application.Current as App).KTokenSource.Remove(key);
@@ -263,7 +263,7 @@ namespace TalviTra
                             try
                             {
                                 GalviRiaCLI.GalviRia.Instance.setVoiceEnable(true);
-                                (Application.Current as App).KTokenSource[key].Cancel();
+                                if ((Application.Current as App).KTokenSource.TryGetValue(key, out var source)) source.Cancel();
                             }
                             catch (Exception ex)
                             {
@@ -292,7 +292,7 @@ namespace TalviTra
                             Task.Run(() =>
                             {
                                 App.StartWaiting(key, 30);
-                                if (!(Application.Current as App).KTokenSource[key].IsCancellationRequested)
+                                if ((Application.Current as App).KTokenSource.ContainsKey(key) && !(Application.Current as App).KTokenSource[key].IsCancellationRequested)
                                 {
                                     (Application.Current as App).KTokenSource[key].Cancel();
                                     (Application.Current as App).KTokenSource.Remove(key);
@@ -305,7 +305,7 @@ namespace TalviTra
                             try
                             {
                                 GalviRiaCLI.GalviRia.Instance.setVideoEnable(false);
-                                (Application.Current as App).KTokenSource[key].Cancel();
+                                if ((Application.Current as App).KTokenSource.TryGetValue(key, out var source)) source.Cancel();
                             }
                             catch (Exception ex)
                             {
@@ -331,7 +331,7 @@ namespace TalviTra
                             Task.Run(() =>
                             {
                                 App.StartWaiting(key, 30);
-                                if (!(Application.Current as App).KTokenSource[key].IsCancellationRequested)
+                                if ((Application.Current as App).KTokenSource.ContainsKey(key) && !(Application.Current as App).KTokenSource[key].IsCancellationRequested)
                                 {
                                     (Application.Current as App).KTokenSource[key].Cancel();
                                     (Application.Current as App).KTokenSource.Remove(key);
@@ -344,7 +344,7 @@ namespace TalviTra
                             try
                             {
                                 GalviRiaCLI.GalviRia.Instance.setVideoEnable(true);
-                                (Application.Current as App).KTokenSource[key].Cancel();
+                                if ((Application.Current as App).KTokenSource.TryGetValue(key, out var source)) source.Cancel();
                             }
                             catch (Exception ex)
                             {
@@ -422,7 +422,7 @@ namespace TalviTra
                                 Task.Run(() =>
                                 {
                                     App.StartWaiting(key, 30);
-                                    if (!(Application.Current as App).KTokenSource[key].IsCancellationRequested)
+                                    if ((Application.Current as App).KTokenSource.ContainsKey(key) && !(Application.Current as App).KTokenSource[key].IsCancellationRequested)
                                     {
                                         (Application.Current as App).KTokenSource[key].Cancel();
                                         (Application.Current as App).KTokenSource.Remove(key);
@@ -446,7 +446,7 @@ namespace TalviTra
                                         GalviRiaCLI.GalviRia.Instance.stopLive();
                                         Dispatcher.InvokeAsync(() => vm.ToggleLiveChatState = "开始直播");
                                     }
-                                    (Application.Current as App).KTokenSource[key].Cancel();
+                                    if ((Application.Current as App).KTokenSource.TryGetValue(key, out var source)) source.Cancel();
                                 }
                                 catch (Exception ex)
                                 {
@@ -607,14 +607,18 @@ namespace TalviTra
                 (Application.Current.MainWindow as MainWindow).ShareBarWindow = null;
                 try
                 {
-                    // Errors while switching the main window back are ignored so the event
+                    // Errors while switching the main window back are logged, and the event
                     // handlers below are still removed.
                     mainWindow.SwitchShareBarScreen(false);
                 }
-                catch {
+                catch (Exception ex) {
+                    App.LogError(ex);
                 }    
 
                 // Unsubscribing here stops the native engine from calling into a closed window.
+                // The constructor subscribes each handler twice, so each is removed twice.
+                GalviRiaCLI.GalviRia.Instance.onVideoEnableChange -= Instance_onVideoEnableChange;
+                GalviRiaCLI.GalviRia.Instance.onAudioEnableChange -= Instance_onAudioEnableChange;
                 GalviRiaCLI.GalviRia.Instance.onVideoEnableChange -= Instance_onVideoEnableChange;
                 GalviRiaCLI.GalviRia.Instance.onAudioEnableChange -= Instance_onAudioEnableChange;
 

@@ -39,6 +39,8 @@ namespace TalviTra
             this.IsVisibleChanged += ShareFloatingWindow_IsVisibleChanged;
 
             GalviRia.Instance.onUpdateLocations += Instance_onUpdateLocations;
+            // The window is closed when sharing stops; it stops following the room then.
+            Closed += (s, e) => GalviRia.Instance.onUpdateLocations -= Instance_onUpdateLocations;
 
             originLocation = new Point(Left, Top);
             this.Loaded += (s, e) =>
@@ -165,11 +167,13 @@ namespace TalviTra
             }
 
             // The panel and user-list work is posted to this window's dispatcher, so it runs on
-            // the UI thread whatever thread raised the event.
+            // the UI thread whatever thread raised the event. It gets a copy of the list, which
+            // the next update cannot change while the UI thread reads it.
+            var hubs = VenueUserHubs.ToList();
             Dispatcher.InvokeAsync(() =>
             {
                 UpdteUserHub();
-                UpdateUserInfoList(VenueUserHubs);
+                UpdateUserInfoList(hubs);
             });
         }
 

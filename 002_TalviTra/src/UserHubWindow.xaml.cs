@@ -80,9 +80,9 @@ namespace TalviTra
             DoubleAnimation anim = new DoubleAnimation(0, -functionPanel.Height - 2, new Duration(TimeSpan.FromSeconds(0.1)));
             TranslateTransform transform = new TranslateTransform();
             functionPanel.RenderTransform = transform;
-            transform.BeginAnimation(TranslateTransform.YProperty, anim);
-
+            // Attached before the animation begins, since its clock copies the handlers then.
             anim.Completed += (Object obj, EventArgs eArgs) => functionPanel.Visibility = Visibility.Hidden;
+            transform.BeginAnimation(TranslateTransform.YProperty, anim);
         }
 
         private void UserHubWindow_MouseEnter(object sender, MouseEventArgs e)

@@ -69,6 +69,10 @@ namespace TalviTra.Controls
                     if (active)
                     {
                         FormattedText text = new FormattedText(userHubCLI.nickname, System.Globalization.CultureInfo.GetCultureInfo("zh-cn"), FlowDirection.LeftToRight, new Typeface("微软雅黑"), 12,Brushes.White);
+                        // Limits the text to the tile width and a single line so a long nickname
+                        // does not run past its tile; the box below is sized to the cut text.
+                        text.MaxTextWidth = userHubCLI.w * parentElement.DesiredSize.Width;
+                        text.MaxLineCount = 1;
 
 
                         // Hub coordinates are fractions of the parent size; y 0.5, h 0.25, height
@@ -90,10 +94,6 @@ namespace TalviTra.Controls
                         drawingContext.DrawRoundedRectangle(backgroundBrush, pen2, textrect, 2,2);
 
 
-                        // Limits the text to the tile width and a single line so a long nickname
-                        // does not run past its tile.
-                        text.MaxTextWidth = userHubCLI.w * parentElement.DesiredSize.Width;
-                        text.MaxLineCount = 1;
                         if (userHubCLI.videoEnable)
                         {
                             drawingContext.DrawText(text, new Point(textrect.Location.X + 5, textrect.Location.Y + 2));

@@ -48,7 +48,7 @@ namespace TalviTra.IndexPages
                         this.Dispatcher.Invoke(() =>
                         {
                             // The flag is false while the request is running and is set back to
-                            // true once a response arrives.
+                            // true once a response or an error arrives.
                             os_btn.SetValue(PropertyManager.IsVerifyBoxCommandExcutedProperty, false);
                             //开始运行
                         });
@@ -95,6 +95,7 @@ namespace TalviTra.IndexPages
                     {
                         this.Dispatcher.Invoke(() =>
                         {
+                            os_btn.SetValue(PropertyManager.IsVerifyBoxCommandExcutedProperty, true);
                             return MessageBox.Show(ex.Message);
                         });
 
@@ -165,6 +166,7 @@ namespace TalviTra.IndexPages
                     {
                         this.Dispatcher.Invoke(() =>
                         {
+                            os_btn.SetValue(PropertyManager.IsVerifyBoxCommandExcutedProperty, true);
                             return MessageBox.Show(ex.Message);
                         });
 

@@ -142,7 +142,7 @@ namespace TalviTra.IndexPages
                         {
                             App.StartWaiting(key2, 30);
 
-                            if (!(Application.Current as App).KTokenSource[key2].IsCancellationRequested)
+                            if ((Application.Current as App).KTokenSource.ContainsKey(key2) && !(Application.Current as App).KTokenSource[key2].IsCancellationRequested)
                             {
                                 (Application.Current as App).KTokenSource[key2].Cancel();
                                 (Application.Current as App).KTokenSource.Remove(key2);
@@ -162,7 +162,7 @@ namespace TalviTra.IndexPages
                     try
                     {
                         GalviRia.Instance.joinRoom(roomid, password, nickname, true, true);
-                        (Application.Current as App).KTokenSource[key2].Cancel();
+                        if ((Application.Current as App).KTokenSource.TryGetValue(key2, out var source)) source.Cancel();
                     }
                     catch (Exception ex)
                     {
@@ -211,7 +211,7 @@ namespace TalviTra.IndexPages
                                     {
                                         App.StartWaiting(key, 30);
 
-                                        if (!(Application.Current as App).KTokenSource[key].IsCancellationRequested)
+                                        if ((Application.Current as App).KTokenSource.ContainsKey(key) && !(Application.Current as App).KTokenSource[key].IsCancellationRequested)
                                         {
                                             (Application.Current as App).KTokenSource[key].Cancel();
                                             (Application.Current as App).KTokenSource.Remove(key);
@@ -231,7 +231,7 @@ namespace TalviTra.IndexPages
                                     double o1 = SettingManager.ReadSetting("AudioOutVolumue", 0.5);
                                     GalviRiaCLI.GalviRia.Instance.setAudioOutVolume(o1);
 
-                                    (Application.Current as App).KTokenSource[key]?.Cancel();//成功操作，取消计时超时记录
+                                    if ((Application.Current as App).KTokenSource.TryGetValue(key, out var source)) source.Cancel();//成功操作，取消计时超时记录
                                 }
                                 catch (Exception ex)
                                 {

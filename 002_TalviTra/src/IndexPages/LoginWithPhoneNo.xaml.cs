@@ -43,7 +43,7 @@ namespace TalviTra.IndexPages
 					try {
 						this.Dispatcher.Invoke(() => {
 							// Set to false while the request is in flight and back to true once
-							// PostJson returns.
+							// PostJson returns or throws.
 							os_btn.SetValue(PropertyManager.IsVerifyBoxCommandExcutedProperty, false);
 						});
 						Dictionary<string, object> data_dic = WebRequestHelper.PostJson("/user/mobileLogin", data);
@@ -79,7 +79,10 @@ namespace TalviTra.IndexPages
 
 					}
 					catch (Exception xe) {
-						this.Dispatcher.Invoke(() => MessageBox.Show(xe.Message));
+						this.Dispatcher.Invoke(() => {
+							os_btn.SetValue(PropertyManager.IsVerifyBoxCommandExcutedProperty, true);
+							return MessageBox.Show(xe.Message);
+						});
 						App.Logger.Error(xe);
 					}
 				});
@@ -134,7 +137,10 @@ namespace TalviTra.IndexPages
 
 					}
 					catch (Exception xe) {
-						this.Dispatcher.Invoke(() => MessageBox.Show(xe.Message));
+						this.Dispatcher.Invoke(() => {
+							os_btn.SetValue(PropertyManager.IsVerifyBoxCommandExcutedProperty, true);
+							return MessageBox.Show(xe.Message);
+						});
 						App.Logger.Error(xe);
 					}
 				});

@@ -75,7 +75,10 @@ namespace TalviTra.IndexPages
 
 					}
 					catch (Exception xe) {
-						this.Dispatcher.Invoke(() => MessageBox.Show(xe.Message));
+						this.Dispatcher.Invoke(() => {
+							os_btn.SetValue(PropertyManager.IsVerifyBoxCommandExcutedProperty, true);
+							return MessageBox.Show(xe.Message);
+						});
 						App.Logger.Error(xe);
 					}
 				});
@@ -130,7 +133,10 @@ namespace TalviTra.IndexPages
 
 					}
 					catch (Exception xe) {
-						this.Dispatcher.Invoke(() => MessageBox.Show(xe.Message));
+						this.Dispatcher.Invoke(() => {
+							os_btn.SetValue(PropertyManager.IsVerifyBoxCommandExcutedProperty, true);
+							return MessageBox.Show(xe.Message);
+						});
 						App.Logger.Error(xe);
 					}
 				});

@@ -164,7 +164,7 @@ namespace TalviTra.Login
                     Task.Run(() =>
                     {
                         App.StartWaiting(key, 30);
-                        if (!(Application.Current as App).KTokenSource[key].IsCancellationRequested)
+                        if ((Application.Current as App).KTokenSource.ContainsKey(key) && !(Application.Current as App).KTokenSource[key].IsCancellationRequested)
                         {
                             (Application.Current as App).KTokenSource[key].Cancel();
                             (Application.Current as App).KTokenSource.Remove(key);
@@ -184,7 +184,7 @@ namespace TalviTra.Login
                         GalviRia instance = GalviRia.Instance;
                         instance.joinRoom(roomid, password, nickname, enableAudio, enableVideo);
 
-                        (Application.Current as App).KTokenSource[key].Cancel();
+                        if ((Application.Current as App).KTokenSource.TryGetValue(key, out var source)) source.Cancel();
                     }
                     catch (Exception ex)
                     {

@@ -30,6 +30,10 @@ namespace TalviTra.MainPages
             {
                 dtimer.Start();
             };
+            Unloaded += (ss, ee) =>
+            {
+                dtimer.Stop();
+            };
 
 
 

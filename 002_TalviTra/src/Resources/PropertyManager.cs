@@ -446,7 +446,7 @@ namespace TalviTra.Resources
 
         public static void SetIconGeo(DependencyObject obj, string value)
         {
-            obj.SetValue(IconGeoProperty, value);
+            obj.SetValue(IconGeoProperty, PathGeometry.CreateFromGeometry(Geometry.Parse(value)));
         }
 
         // 限制输入长度
@@ -531,7 +531,7 @@ namespace TalviTra.Resources
         {
             if (typeof (TextBoxBase).IsAssignableFrom(d.GetType()))
             {
-                var textBox = d as TextBox;
+                var textBox = d as TextBoxBase;
                 // The current foreground is captured before it is overwritten; in the other order
                 // the restore would bring back the placeholder brush.
                 SetOriginalForeground(textBox, textBox.Foreground);
@@ -540,7 +540,7 @@ namespace TalviTra.Resources
                 // The handler is never removed, so every text change, including the first
                 // keystroke, reapplies the captured foreground.
                 textBox.TextChanged += 
-                    (ss, ee) => { (ss as TextBox).Foreground = GetOriginalForeground(ss as DependencyObject); };
+                    (ss, ee) => { (ss as TextBoxBase).Foreground = GetOriginalForeground(ss as DependencyObject); };
             }
         }
 

@@ -12,10 +12,14 @@ namespace TalviTra.Resources
     [TemplatePart(Name = "mgrid", Type = typeof(Grid))]
     public class UCMicPhone : UserControl
     {
+        /// <summary>
+        /// The meter follows the engine's audio level while it is on screen.
+        /// </summary>
         public UCMicPhone()
         {
             GalviRia venue = GalviRia.Instance;
-            venue.onGetAudioLevel += Instance_onGetAudioLevel;
+            Loaded += (s, e) => venue.onGetAudioLevel += Instance_onGetAudioLevel;
+            Unloaded += (s, e) => venue.onGetAudioLevel -= Instance_onGetAudioLevel;
         }
 
         void Instance_onGetAudioLevel(int audiolevel)

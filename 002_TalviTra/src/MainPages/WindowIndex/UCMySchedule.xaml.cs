@@ -116,7 +116,9 @@ namespace TalviTra.MainPages.WindowIndex
             //添加分组
             CollectionView view = (CollectionView)CollectionViewSource.GetDefaultView(Lv.ItemsSource);
             PropertyGroupDescription groupDescription = new PropertyGroupDescription("GroupText");
-            view.GroupDescriptions.Add(groupDescription);
+            // Loaded again after an unload, the view is already grouped.
+            if (view.GroupDescriptions.Count == 0)
+                view.GroupDescriptions.Add(groupDescription);
         }
 
         /// <summary>

@@ -13,13 +13,14 @@ namespace TalviTra.Resources.Converter
         {
             if (value is System.Windows.Thickness)
             {
-                // The parameter overwrites the stored property and keeps that value for later
-                // calls, so a converter shared by several bindings keeps whichever side was set
-                // last.
+                // A side passed as the parameter applies to this call only; without one the
+                // configured IgnoreThicknessSide is used, so bindings sharing the converter keep
+                // their own sides.
+                ThicknessSideType side = IgnoreThicknessSide;
                 if (parameter is ThicknessSideType)
-                    IgnoreThicknessSide = (ThicknessSideType)parameter;
+                    side = (ThicknessSideType)parameter;
                 System.Windows.Thickness thickness = (System.Windows.Thickness)value;
-                switch (IgnoreThicknessSide)
+                switch (side)
                 {
                     case ThicknessSideType.Left:
                         // Only the chosen side becomes 0. For example (5,6,7,8) with Left gives

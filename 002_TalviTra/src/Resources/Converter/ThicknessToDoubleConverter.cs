@@ -17,14 +17,15 @@ namespace TalviTra.Resources.Converter
         {
             if (value is Thickness)
             {
-                // A ThicknessSideType parameter is stored in TakeThicknessSide, so later calls
-                // that pass no parameter reuse that side.
+                // A ThicknessSideType parameter chooses the side for this call only; calls that
+                // pass no parameter use TakeThicknessSide.
+                ThicknessSideType side = this.TakeThicknessSide;
                 if (parameter is ThicknessSideType)
                 {
-                    this.TakeThicknessSide = (ThicknessSideType)parameter;
+                    side = (ThicknessSideType)parameter;
                 }
                 Thickness t = (Thickness)value;
-                switch (this.TakeThicknessSide)
+                switch (side)
                 {
                     case ThicknessSideType.Left:
                         return t.Left;

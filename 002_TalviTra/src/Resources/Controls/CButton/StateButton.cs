@@ -165,9 +165,9 @@ namespace TalviTra.Resources.Controls.CButton
         {
             base.OnApplyTemplate();
             // The call is repeated here because a state set before the template existed could not
-            // reach the Image and TextBlock parts then. The cast assumes CurrentState holds a
-            // string; any other type throws at this point.
-            TrySetState((string)CurrentState);
+            // reach the Image and TextBlock parts then. As in the change handler, any value is
+            // passed on as its ToString() text.
+            TrySetState(CurrentState?.ToString());
         }
 
         public static StateButtonStateControl GetStateControl(DependencyObject obj)
