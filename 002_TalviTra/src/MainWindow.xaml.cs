@@ -289,8 +289,8 @@ namespace TalviTra
             Dispatcher.InvokeAsync(() =>
             {
                 MessageBox.Show(this, message, "提示");
-                // The login dialog that joined this room has closed: a new one is shown.
-                (Application.Current as App).loginWindow = null;
+                // The login dialog that joined this room has closed, so ShowLoginWindow builds a
+                // new one.
                 (Application.Current as App).ShowLoginWindow(this);
             });
         }
