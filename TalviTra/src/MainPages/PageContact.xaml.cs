@@ -44,14 +44,14 @@ namespace TalviTra.MainPages
     public partial class PageContact : Page, INotifyPropertyChanged
     {
         private double Border_NewMember_ActualHeight;
-        private ObservableCollection<UserModel> myVar = new ObservableCollection<UserModel>();
+        private ObservableCollection<UserModel> contacts = new ObservableCollection<UserModel>();
         private ObservableCollection<UserModel> newFriendData = new ObservableCollection<UserModel>();
 
         public PageContact()
 	    {
 		    InitializeComponent();
 
-            // The page is its own binding source for MyProperty and NewFriendData.
+            // The page is its own binding source for Contacts and NewFriendData.
             base.DataContext = this;
             List<UserModel> model = new List<UserModel> {
                new UserModel{ Name="aTom Reed", Age=33, Email="t.reed@mail.example" },
@@ -70,9 +70,9 @@ namespace TalviTra.MainPages
             model = model.OrderBy(x=> x.FirstChar).ToList();
                 
             // Items are added to the existing collection so the bound instance stays the same.
-            foreach (var myval in model)
+            foreach (var contact in model)
             {
-                MyProperty.Add(myval);
+                Contacts.Add(contact);
             }
 
             NewFriendData.Add(new UserModel { Name = "AAA", Age = 33, Email = "t.reed@mail.example" });
@@ -104,15 +104,15 @@ namespace TalviTra.MainPages
             OnPropertyChanged(properName);
         }
 
-        public ObservableCollection<UserModel> MyProperty
+        public ObservableCollection<UserModel> Contacts
         {
             get
             {
-                return myVar;
+                return contacts;
             }
             set
             {
-                UpdateProper(ref myVar, value);
+                UpdateProper(ref contacts, value);
             }
         }
 
@@ -134,22 +134,22 @@ namespace TalviTra.MainPages
            
         }
 
-        private void Listbox01_Loaded(object sender, RoutedEventArgs e)
+        private void ListboxNewFriends_Loaded(object sender, RoutedEventArgs e)
         {
-            // Border_NewMember's height comes from listbox01's desired height and the border's
+            // Border_NewMember's height comes from listboxNewFriends's desired height and the border's
             // Tag, combined by MultiplyConverter.
             MultiBinding mb = new MultiBinding();
 
             // DesiredSize raises no change notification. The height is re-read only when the
             // binding updates, for example when Tag changes.
-            Binding b1 = new Binding("DesiredSize.Height");
-            b1.ElementName = "listbox01";
+            Binding heightBinding = new Binding("DesiredSize.Height");
+            heightBinding.ElementName = "listboxNewFriends";
 
-            Binding b2 = new Binding("Tag");
-           b2.Source = this.Border_NewMember;
+            Binding tagBinding = new Binding("Tag");
+           tagBinding.Source = this.Border_NewMember;
 
-            mb.Bindings.Add(b1);
-            mb.Bindings.Add(b2);
+            mb.Bindings.Add(heightBinding);
+            mb.Bindings.Add(tagBinding);
 
             mb.Converter = new MultiplyConverter();
             
@@ -163,28 +163,28 @@ namespace TalviTra.MainPages
             ListView lv = sender as ListView;
 
              // Grouping is applied to the collection's default view, so every control that shows
-             // MyProperty through its default view is grouped the same way.
+             // Contacts through its default view is grouped the same way.
              CollectionView view = (CollectionView)CollectionViewSource.GetDefaultView(lv.ItemsSource);
             
 
             PropertyGroupDescription groupDescription = new PropertyGroupDescription("FirstChar");
             view.GroupDescriptions.Add(groupDescription);
 
-            // Same height binding as in Listbox01_Loaded, for Lv and Border_NewMember1.
+            // Same height binding as in ListboxNewFriends_Loaded, for Lv and Border_Contacts.
             MultiBinding mb = new MultiBinding();
 
-            Binding b1 = new Binding("DesiredSize.Height");
-            b1.ElementName = "Lv";
+            Binding heightBinding = new Binding("DesiredSize.Height");
+            heightBinding.ElementName = "Lv";
 
-            Binding b2 = new Binding("Tag");
-            b2.Source = this.Border_NewMember1;
+            Binding tagBinding = new Binding("Tag");
+            tagBinding.Source = this.Border_Contacts;
 
-            mb.Bindings.Add(b1);
-            mb.Bindings.Add(b2);
+            mb.Bindings.Add(heightBinding);
+            mb.Bindings.Add(tagBinding);
 
             mb.Converter = new MultiplyConverter();
 
-            this.Border_NewMember1.SetBinding(FrameworkElement.HeightProperty, mb);
+            this.Border_Contacts.SetBinding(FrameworkElement.HeightProperty, mb);
         }
 
         private void ListBoxItem_ContextMenuOpening(object sender, ContextMenuEventArgs e)
@@ -210,12 +210,12 @@ namespace TalviTra.MainPages
             // Watermark "1" marks the list whose item owns the menu and "0" marks the other list.
             if (sender is ListViewItem) {
                 this.Lv.SetValue(TalviTra.Resources.PropertyManager.WatermarkProperty, "1");
-                this.listbox01.SetValue(TalviTra.Resources.PropertyManager.WatermarkProperty, "0");
+                this.listboxNewFriends.SetValue(TalviTra.Resources.PropertyManager.WatermarkProperty, "0");
             }
             else
             {
                 this.Lv.SetValue(TalviTra.Resources.PropertyManager.WatermarkProperty, "0");
-                this.listbox01.SetValue(TalviTra.Resources.PropertyManager.WatermarkProperty, "1");
+                this.listboxNewFriends.SetValue(TalviTra.Resources.PropertyManager.WatermarkProperty, "1");
             }
 
         }
@@ -232,16 +232,16 @@ namespace TalviTra.MainPages
 
         private void Lv_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // A ListView sender marks Lv with "1". Any other sender marks listbox01.
+            // A ListView sender marks Lv with "1". Any other sender marks listboxNewFriends.
             if (sender is ListView)
             {
                 this.Lv.SetValue(TalviTra.Resources.PropertyManager.WatermarkProperty, "1");
-                this.listbox01.SetValue(TalviTra.Resources.PropertyManager.WatermarkProperty, "0");
+                this.listboxNewFriends.SetValue(TalviTra.Resources.PropertyManager.WatermarkProperty, "0");
             }
             else
             {
                 this.Lv.SetValue(TalviTra.Resources.PropertyManager.WatermarkProperty, "0");
-                this.listbox01.SetValue(TalviTra.Resources.PropertyManager.WatermarkProperty, "1");
+                this.listboxNewFriends.SetValue(TalviTra.Resources.PropertyManager.WatermarkProperty, "1");
             }
         }
 	}

@@ -18,7 +18,7 @@ namespace TalviTra.MainPages
         /// </summary>
         public string groupText = "";
 
-        public String RoomTTT {
+        public String RoomName {
             get { return name; }
             set
             {

@@ -39,61 +39,61 @@ namespace TalviTra.MainPages.WindowIndex
             OnPropertyChanged(properName);
         }
 
-        private ObservableCollection<ScheduleItem> myVar = new ObservableCollection<ScheduleItem>();
+        private ObservableCollection<ScheduleItem> meetings = new ObservableCollection<ScheduleItem>();
         /// <summary>
         /// Only replacing the whole collection raises PropertyChanged here; adding or removing
         /// items is reported by the ObservableCollection itself.
         /// </summary>
-        public ObservableCollection<ScheduleItem> MyProperty
+        public ObservableCollection<ScheduleItem> Meetings
         {
-            get { return myVar; }
-            set { UpdateProper(ref myVar, value); }
+            get { return meetings; }
+            set { UpdateProper(ref meetings, value); }
         }
 
         public UCMySchedule()
         {
             InitializeComponent();
 
-            // The control is its own binding source, so XAML paths such as MyProperty resolve
+            // The control is its own binding source, so XAML paths such as Meetings resolve
             // against this class.
             this.DataContext = this;
 
 
             var dataLst = new List<ScheduleItem> {
             new ScheduleItem(){
-                RoomTTT=$"示例会议1", StartTime=DateTime.Parse("2019-10-11 15:30:30"), EndTime=DateTime.Parse("2019-10-11 16:30:30"),
+                RoomName=$"示例会议1", StartTime=DateTime.Parse("2019-10-11 15:30:30"), EndTime=DateTime.Parse("2019-10-11 16:30:30"),
                 RoomID="5566"
             },
              new ScheduleItem(){
-                RoomTTT="示例会议2", StartTime=DateTime.Parse("2019-10-11 15:30:30"), EndTime=DateTime.Parse("2019-10-11 16:30:30"),
+                RoomName="示例会议2", StartTime=DateTime.Parse("2019-10-11 15:30:30"), EndTime=DateTime.Parse("2019-10-11 16:30:30"),
                 RoomID="5566"
             },
              new ScheduleItem(){
-                RoomTTT="示例会议3", StartTime=DateTime.Parse("2019-10-11 15:30:30"), EndTime=DateTime.Parse("2019-10-11 16:30:30"),
+                RoomName="示例会议3", StartTime=DateTime.Parse("2019-10-11 15:30:30"), EndTime=DateTime.Parse("2019-10-11 16:30:30"),
                 RoomID="5566"
             },
               new ScheduleItem(){
-                RoomTTT="示例会议4", StartTime=DateTime.Parse("2019-12-11 15:30:30"), EndTime=DateTime.Parse("2019-12-11 16:30:30"),
+                RoomName="示例会议4", StartTime=DateTime.Parse("2019-12-11 15:30:30"), EndTime=DateTime.Parse("2019-12-11 16:30:30"),
                 RoomID="5566"
             },
                 new ScheduleItem(){
-                RoomTTT="示例会议5", StartTime=DateTime.Parse("2019-12-11 15:30:30"), EndTime=DateTime.Parse("2019-12-11 16:30:30"),
+                RoomName="示例会议5", StartTime=DateTime.Parse("2019-12-11 15:30:30"), EndTime=DateTime.Parse("2019-12-11 16:30:30"),
                 RoomID="5566"
             },
                   new ScheduleItem(){
-                RoomTTT="示例会议6", StartTime=DateTime.Parse("2019-12-11 15:30:30"), EndTime=DateTime.Parse("2019-12-11 16:30:30"),
+                RoomName="示例会议6", StartTime=DateTime.Parse("2019-12-11 15:30:30"), EndTime=DateTime.Parse("2019-12-11 16:30:30"),
                 RoomID="5566"
             },
                    new ScheduleItem(){
-                RoomTTT="示例会议7", StartTime=DateTime.Parse("2019-10-11 15:30:30"), EndTime=DateTime.Parse("2019-10-11 16:30:30"),
+                RoomName="示例会议7", StartTime=DateTime.Parse("2019-10-11 15:30:30"), EndTime=DateTime.Parse("2019-10-11 16:30:30"),
                 RoomID="5566"
             },
                     new ScheduleItem(){
-                RoomTTT="示例会议8", StartTime=DateTime.Parse("2019-06-11 15:30:30"), EndTime=DateTime.Parse("2019-06-11 16:30:30"),
+                RoomName="示例会议8", StartTime=DateTime.Parse("2019-06-11 15:30:30"), EndTime=DateTime.Parse("2019-06-11 16:30:30"),
                 RoomID="5566"
             },
                     new ScheduleItem(){
-                RoomTTT="示例会议9", StartTime=DateTime.Parse("2019-10-11 15:30:30"), EndTime=DateTime.Parse("2019-10-11 16:30:30"),
+                RoomName="示例会议9", StartTime=DateTime.Parse("2019-10-11 15:30:30"), EndTime=DateTime.Parse("2019-10-11 16:30:30"),
                 RoomID="5566"
             },
          };
@@ -103,7 +103,7 @@ namespace TalviTra.MainPages.WindowIndex
             // Items go in their list order; grouping is applied later by the view in Lv_Loaded.
             foreach (var item in dataLst)
             {
-                this.MyProperty.Add(item);
+                this.Meetings.Add(item);
             }
         }
 

@@ -42,100 +42,100 @@ namespace TalviTra.MainPages.WindowIndex
         }
 
         //第一个按钮对应的数据源
-        private ObservableCollection<ScheduleItem> myVar = new ObservableCollection<ScheduleItem>();
+        private ObservableCollection<ScheduleItem> upcomingItems = new ObservableCollection<ScheduleItem>();
         /// <summary>
         /// Replacing a collection notifies the bindings; item changes are reported by the
         /// collection itself.
         /// </summary>
-        public ObservableCollection<ScheduleItem> MyProperty
+        public ObservableCollection<ScheduleItem> UpcomingItems
         {
-            get { return myVar; }
-            set { UpdateProper(ref myVar, value); }
+            get { return upcomingItems; }
+            set { UpdateProper(ref upcomingItems, value); }
         }
         //第二个按钮对应的数据源
-        private ObservableCollection<ScheduleItem> myVar1 = new ObservableCollection<ScheduleItem>();
-        public ObservableCollection<ScheduleItem> MyProperty1
+        private ObservableCollection<ScheduleItem> endedItems = new ObservableCollection<ScheduleItem>();
+        public ObservableCollection<ScheduleItem> EndedItems
         {
-            get { return myVar1; }
-            set { UpdateProper(ref myVar1, value); }
+            get { return endedItems; }
+            set { UpdateProper(ref endedItems, value); }
         }
         //第三个按钮对应的数据源
-        private ObservableCollection<ScheduleItem> myVar2 = new ObservableCollection<ScheduleItem>();
-        public ObservableCollection<ScheduleItem> MyProperty2
+        private ObservableCollection<ScheduleItem> allItems = new ObservableCollection<ScheduleItem>();
+        public ObservableCollection<ScheduleItem> AllItems
         {
-            get { return myVar2; }
-            set { UpdateProper(ref myVar2, value); }
+            get { return allItems; }
+            set { UpdateProper(ref allItems, value); }
         }
 
         //选中的项
-        private ScheduleItem lv01SelectedItem;
+        private ScheduleItem upcomingSelectedItem;
         /// <summary>
         /// Each list keeps its own selection. Setting the item that is already selected raises
         /// nothing.
         /// </summary>
-        public ScheduleItem Lv01SelectedItem
+        public ScheduleItem UpcomingSelectedItem
         {
-            get { return lv01SelectedItem; }
-            set { UpdateProper(ref lv01SelectedItem, value); }
+            get { return upcomingSelectedItem; }
+            set { UpdateProper(ref upcomingSelectedItem, value); }
         }
 
-        private ScheduleItem lv02SelectedItem;
-        public ScheduleItem Lv02SelectedItem
+        private ScheduleItem endedSelectedItem;
+        public ScheduleItem EndedSelectedItem
         {
-            get { return lv02SelectedItem; }
-            set { UpdateProper(ref lv02SelectedItem, value); }
+            get { return endedSelectedItem; }
+            set { UpdateProper(ref endedSelectedItem, value); }
         }
 
-        private ScheduleItem lv03SelectedItem;
-        public ScheduleItem Lv03SelectedItem
+        private ScheduleItem allSelectedItem;
+        public ScheduleItem AllSelectedItem
         {
-            get { return lv03SelectedItem; }
-            set { UpdateProper(ref lv03SelectedItem, value); }
+            get { return allSelectedItem; }
+            set { UpdateProper(ref allSelectedItem, value); }
         }
 
         public WinMySchedule()
         {
             InitializeComponent();
 
-            // The window is its own binding source for MyProperty, MyProperty1, MyProperty2 and
+            // The window is its own binding source for UpcomingItems, EndedItems, AllItems and
             // the selected items.
             this.DataContext = this;
 
             var dataLst = new List<ScheduleItem> {
             new ScheduleItem(){
-                RoomTTT=$"示例会议1", StartTime=DateTime.Parse("2019-10-11 15:30:30"), EndTime=DateTime.Parse("2019-10-11 16:30:30"),
+                RoomName=$"示例会议1", StartTime=DateTime.Parse("2019-10-11 15:30:30"), EndTime=DateTime.Parse("2019-10-11 16:30:30"),
                 RoomID="5566"
             },
              new ScheduleItem(){
-                RoomTTT="示例会议2", StartTime=DateTime.Parse("2019-10-11 15:30:30"), EndTime=DateTime.Parse("2019-10-11 16:30:30"),
+                RoomName="示例会议2", StartTime=DateTime.Parse("2019-10-11 15:30:30"), EndTime=DateTime.Parse("2019-10-11 16:30:30"),
                 RoomID="5566"
             },
              new ScheduleItem(){
-                RoomTTT="示例会议3", StartTime=DateTime.Parse("2019-10-11 15:30:30"), EndTime=DateTime.Parse("2019-10-11 16:30:30"),
+                RoomName="示例会议3", StartTime=DateTime.Parse("2019-10-11 15:30:30"), EndTime=DateTime.Parse("2019-10-11 16:30:30"),
                 RoomID="5566"
             },
               new ScheduleItem(){
-                RoomTTT="示例会议4", StartTime=DateTime.Parse("2019-12-11 15:30:30"), EndTime=DateTime.Parse("2019-12-11 16:30:30"),
+                RoomName="示例会议4", StartTime=DateTime.Parse("2019-12-11 15:30:30"), EndTime=DateTime.Parse("2019-12-11 16:30:30"),
                 RoomID="5566"
             },
                 new ScheduleItem(){
-                RoomTTT="示例会议5", StartTime=DateTime.Parse("2019-12-11 15:30:30"), EndTime=DateTime.Parse("2019-12-11 16:30:30"),
+                RoomName="示例会议5", StartTime=DateTime.Parse("2019-12-11 15:30:30"), EndTime=DateTime.Parse("2019-12-11 16:30:30"),
                 RoomID="5566"
             },
                   new ScheduleItem(){
-                RoomTTT="示例会议6", StartTime=DateTime.Parse("2019-12-11 15:30:30"), EndTime=DateTime.Parse("2019-12-11 16:30:30"),
+                RoomName="示例会议6", StartTime=DateTime.Parse("2019-12-11 15:30:30"), EndTime=DateTime.Parse("2019-12-11 16:30:30"),
                 RoomID="5566"
             },
                    new ScheduleItem(){
-                RoomTTT="示例会议7", StartTime=DateTime.Parse("2019-10-11 15:30:30"), EndTime=DateTime.Parse("2019-10-11 16:30:30"),
+                RoomName="示例会议7", StartTime=DateTime.Parse("2019-10-11 15:30:30"), EndTime=DateTime.Parse("2019-10-11 16:30:30"),
                 RoomID="5566"
             },
                     new ScheduleItem(){
-                RoomTTT="示例会议8", StartTime=DateTime.Parse("2019-06-11 15:30:30"), EndTime=DateTime.Parse("2019-06-11 16:30:30"),
+                RoomName="示例会议8", StartTime=DateTime.Parse("2019-06-11 15:30:30"), EndTime=DateTime.Parse("2019-06-11 16:30:30"),
                 RoomID="5566"
             },
                     new ScheduleItem(){
-                RoomTTT="示例会议9", StartTime=DateTime.Parse("2019-10-11 15:30:30"), EndTime=DateTime.Parse("2019-10-11 16:30:30"),
+                RoomName="示例会议9", StartTime=DateTime.Parse("2019-10-11 15:30:30"), EndTime=DateTime.Parse("2019-10-11 16:30:30"),
                 RoomID="5566"
             },
          };
@@ -146,9 +146,9 @@ namespace TalviTra.MainPages.WindowIndex
             // through one tab is the same object in the other two.
             foreach (var item in dataLst)
             {
-                this.MyProperty.Add(item);
-                this.MyProperty1.Add(item);
-                this.MyProperty2.Add(item);
+                this.UpcomingItems.Add(item);
+                this.EndedItems.Add(item);
+                this.AllItems.Add(item);
             }
 
             #region 通过命令 绑定 相应的Page

@@ -4,14 +4,14 @@ using System.Windows;
 namespace TalviTra.MainPages.WindowIndex.MyschedulePages
 {
     /// <summary>
-    /// Page2.xaml 的交互逻辑
+    /// PageEnded.xaml 的交互逻辑
     /// </summary>
-    public partial class Page2 : Page
+    public partial class PageEnded : Page
     {
         /// <summary>
         /// Page that shows a schedule list without grouping.
         /// </summary>
-        public Page2()
+        public PageEnded()
         {
             this.InitializeComponent();
         }

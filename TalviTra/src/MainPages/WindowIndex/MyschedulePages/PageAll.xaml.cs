@@ -5,11 +5,11 @@ using System.Windows.Data;
 namespace TalviTra.MainPages.WindowIndex.MyschedulePages
 {
     /// <summary>
-    /// Page3.xaml 的交互逻辑
+    /// PageAll.xaml 的交互逻辑
     /// </summary>
-    public partial class Page3 : Page
+    public partial class PageAll : Page
     {
-        public Page3()
+        public PageAll()
         {
             this.InitializeComponent();
         }
@@ -25,7 +25,7 @@ namespace TalviTra.MainPages.WindowIndex.MyschedulePages
         {
             // Grouping applies to the shared default view of the source, so other views of the
             // same collection are grouped too.
-            var view = (CollectionView)CollectionViewSource.GetDefaultView(Lv03.ItemsSource);
+            var view = (CollectionView)CollectionViewSource.GetDefaultView(lvAll.ItemsSource);
             // The check stops a second grouping level from being added when Loaded fires again.
             if (view.GroupDescriptions.Count == 0)
             {

@@ -5,14 +5,14 @@ using System.Windows.Data;
 namespace TalviTra.MainPages.WindowIndex.MyschedulePages
 {
     /// <summary>
-    /// Page1.xaml 的交互逻辑
+    /// PageUpcoming.xaml 的交互逻辑
     /// </summary>
-    public partial class Page1 : Page
+    public partial class PageUpcoming : Page
     {
         /// <summary>
         /// Page that shows one of the schedule lists, grouped by GroupText.
         /// </summary>
-        public Page1()
+        public PageUpcoming()
         {
             this.InitializeComponent();
         }
@@ -29,7 +29,7 @@ namespace TalviTra.MainPages.WindowIndex.MyschedulePages
         {
             // The default view is shared by every control bound to this same collection, so the
             // grouping added here shows up in all of them.
-            var view = (CollectionView)CollectionViewSource.GetDefaultView(Lv01.ItemsSource);
+            var view = (CollectionView)CollectionViewSource.GetDefaultView(lvUpcoming.ItemsSource);
             // Loaded can fire again each time the page is shown, and this check keeps the group
             // description from being added twice.
             if (view.GroupDescriptions.Count == 0)
