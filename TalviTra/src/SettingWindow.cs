@@ -39,11 +39,11 @@ namespace TalviTra
                 case PageType.PageAudio:
                     // Checking a tab raises TypeRadio_Checked at once, which loads the start page.
                     // This must come after InitializeComponent so that contentPanel exists.
-                    tabradio1.IsChecked = true;
+                    tabAudio.IsChecked = true;
                     break;
 
                 case PageType.PageVideo:
-                    tabradio2.IsChecked = true;
+                    tabVideo.IsChecked = true;
                     break;
             }
 
@@ -69,7 +69,7 @@ namespace TalviTra
 
         private void TypeRadio_Checked(object sender, RoutedEventArgs e)
         {
-            if (tabradio1.IsChecked == true)
+            if (tabAudio.IsChecked == true)
             {
                 // Each page is built on its first visit and then reused, so its state survives tab
                 // switches.
@@ -80,7 +80,7 @@ namespace TalviTra
                 tabPages[1].IsEnabled = true;
                 contentPanel.Content = tabPages[1];
             }
-            else if (tabradio2.IsChecked == true)
+            else if (tabVideo.IsChecked == true)
             {
                 if (tabPages[2] == null)
                 {
@@ -89,19 +89,19 @@ namespace TalviTra
                 tabPages[2].IsEnabled = true;
                 contentPanel.Content = tabPages[2];
             }
-            else if (tabradio0.IsChecked == true)
+            else if (tabCommon.IsChecked == true)
             {
                 ShowPage(0, () => new SettingPageCommon());
             }
-            else if (tabradio3.IsChecked == true)
+            else if (tabStats.IsChecked == true)
             {
                 ShowPage(3, () => new SettingPageStats());
             }
-            else if (tabradio4.IsChecked == true)
+            else if (tabFeedback.IsChecked == true)
             {
                 ShowPage(4, () => new SettingPageFeedback());
             }
-            else if (tabradio5.IsChecked == true)
+            else if (tabPolicy.IsChecked == true)
             {
                 ShowPage(5, () => new SettingPagePolicy());
             }

@@ -132,8 +132,8 @@ namespace TalviTra
         {
             InitialList(Application.Current.MainWindow as MainWindow);
             // The buttons stay disabled until the list has been filled once.
-            this.btn0.IsEnabled = true;
-            this.btn1.IsEnabled = true;
+            this.btnReload.IsEnabled = true;
+            this.btnShare.IsEnabled = true;
         }
 
         private void Close_Click(object sender, RoutedEventArgs e)
