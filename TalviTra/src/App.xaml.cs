@@ -28,8 +28,8 @@ namespace TalviTra
         /// </summary>
         internal IDictionary<string, CancellationTokenSource> KTokenSource = new ConcurrentDictionary<string, CancellationTokenSource>();
         internal IDictionary<string, int> KTokenSourceCounter = new ConcurrentDictionary<string, int>();
-        private const string appKey = "your-appKey";
-        private const string appSecret = "your-appSecret";
+        internal const string appKey = "your-appKey";
+        internal const string appSecret = "your-appSecret";
 
         public static TIMCommCallback TIMCommCallbackEvent_Login;
         public static TIMCommCallback TIMCommCallbackEvent_FriendshipGetFriendProfileList;
@@ -52,11 +52,11 @@ namespace TalviTra
         /// </summary>
         internal static void StartWaiting(string key, int timeout = 30)
         {
-            var mainWindow = Current as App;
-            while (mainWindow.KTokenSource.ContainsKey(key) && !mainWindow.KTokenSource[key].IsCancellationRequested && mainWindow.KTokenSourceCounter.ContainsKey(key) && mainWindow.KTokenSourceCounter[key] < timeout)
+            var app = Current as App;
+            while (app.KTokenSource.ContainsKey(key) && !app.KTokenSource[key].IsCancellationRequested && app.KTokenSourceCounter.ContainsKey(key) && app.KTokenSourceCounter[key] < timeout)
             {
                 System.Threading.Thread.Sleep(100);
-                mainWindow.KTokenSourceCounter[key] += 1;
+                app.KTokenSourceCounter[key] += 1;
             }
         }
 

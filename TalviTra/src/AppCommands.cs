@@ -45,32 +45,32 @@ namespace TalviTra
                // Starts null; if no participant matches the selected session, null is what gets
                // passed on.
                GalviRiaCLI.VenueUserHubCLI userhub = null;
-               bool vcl = true;
-               (System.Windows.Application.Current as App).Dispatcher.Invoke(() =>
+               bool voiceEnable = true;
+               System.Windows.Application.Current.Dispatcher.Invoke(() =>
                {
                    // WPF objects may only be read on the UI thread, so the participant lookup and
                    // flag flip run inside a synchronous Invoke.
                    userhub = GetCurrentUserHub();
-                   // The new state is captured before the flag is flipped, so vcl equals the
+                   // The new state is captured before the flag is flipped, so voiceEnable equals the
                    // flag's value after the flip.
-                   vcl = !userhub.audioEnable;
+                   voiceEnable = !userhub.audioEnable;
                    userhub.audioEnable = !userhub.audioEnable;
                });
                // The local flag is already flipped when this runs; if the call throws, the flag is
                // restored and the error is logged.
                try
                {
-                   GalviRiaCLI.GalviRia.Instance.setVoiceEnable(userhub, vcl);
+                   GalviRiaCLI.GalviRia.Instance.setVoiceEnable(userhub, voiceEnable);
                }
                catch (Exception error)
                {
-                   (System.Windows.Application.Current as App).Dispatcher.InvokeAsync(
-                       () => { userhub.audioEnable = !vcl; App.LogError(error, null); }
+                   System.Windows.Application.Current.Dispatcher.InvokeAsync(
+                       () => { userhub.audioEnable = !voiceEnable; App.LogError(error, null); }
                        );
                }
 
                //刷新界面
-               (System.Windows.Application.Current as App).Dispatcher.InvokeAsync(() =>
+               System.Windows.Application.Current.Dispatcher.InvokeAsync(() =>
                {
                    (System.Windows.Application.Current.MainWindow as MainWindow).ucNickName.InvalidateVisual();
                    (System.Windows.Application.Current.MainWindow as MainWindow).UpdteUserHub();
@@ -97,31 +97,31 @@ namespace TalviTra
                try
                {
                    GalviRiaCLI.VenueUserHubCLI userhub = null;
-                   bool vdl = true;
-                   (System.Windows.Application.Current as App).Dispatcher.Invoke(() =>
+                   bool videoEnable = true;
+                   System.Windows.Application.Current.Dispatcher.Invoke(() =>
                    {
                        userhub = GetCurrentUserHub();
                        // The new video state is captured before the flag flips and is what gets
                        // sent.
-                       vdl = !userhub.videoEnable;
+                       videoEnable = !userhub.videoEnable;
                        userhub.videoEnable = !userhub.videoEnable;
 
                    });
                    try
                    {
-                       GalviRiaCLI.GalviRia.Instance.setVideoEnable(userhub, vdl);
+                       GalviRiaCLI.GalviRia.Instance.setVideoEnable(userhub, videoEnable);
                    }
                    catch (Exception ex)
                    {
                        // The flag flipped above is restored, since the change was not applied.
-                       (System.Windows.Application.Current as App).Dispatcher.InvokeAsync(
-                       () => { userhub.videoEnable = !vdl; App.LogError(ex, null); }
+                       System.Windows.Application.Current.Dispatcher.InvokeAsync(
+                       () => { userhub.videoEnable = !videoEnable; App.LogError(ex, null); }
                        );
                    }
 
 
                    //刷新界面
-                   (System.Windows.Application.Current as App).Dispatcher.InvokeAsync(() =>
+                   System.Windows.Application.Current.Dispatcher.InvokeAsync(() =>
                    {
                        (System.Windows.Application.Current.MainWindow as MainWindow).UpdteUserHub();
                    }
@@ -129,7 +129,7 @@ namespace TalviTra
                }
                catch (Exception ex)
                {
-                   (System.Windows.Application.Current as App).Dispatcher.InvokeAsync(
+                   System.Windows.Application.Current.Dispatcher.InvokeAsync(
                   () => { App.LogError(ex, null); }
                   );
                }
@@ -149,7 +149,7 @@ namespace TalviTra
            _ = Task.Run(() =>
           {
                GalviRiaCLI.VenueUserHubCLI userhub = null;
-               (System.Windows.Application.Current as App).Dispatcher.Invoke(() =>
+               System.Windows.Application.Current.Dispatcher.Invoke(() =>
                {
                    userhub = GetCurrentUserHub();
                });
@@ -169,7 +169,7 @@ namespace TalviTra
                }
                catch (Exception error)
                {
-                   (System.Windows.Application.Current as App).Dispatcher.InvokeAsync(
+                   System.Windows.Application.Current.Dispatcher.InvokeAsync(
                        () => { App.LogError(error, null); }
                        );
                }
@@ -190,7 +190,7 @@ namespace TalviTra
            _ = Task.Run(() =>
            {
                GalviRiaCLI.VenueUserHubCLI userhub = null;
-               (System.Windows.Application.Current as App).Dispatcher.Invoke(() =>
+               System.Windows.Application.Current.Dispatcher.Invoke(() =>
                {
                    userhub = GetCurrentUserHub();
                });
@@ -200,7 +200,7 @@ namespace TalviTra
                }
                catch (Exception error)
                {
-                   (System.Windows.Application.Current as App).Dispatcher.InvokeAsync(
+                   System.Windows.Application.Current.Dispatcher.InvokeAsync(
                        () => { App.LogError(error, null); }
                        );
                }

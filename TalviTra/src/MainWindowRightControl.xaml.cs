@@ -27,23 +27,24 @@ namespace TalviTra
             }
             ListBoxItem item = sender as ListBoxItem;
 
-            var li = item.GetVisualAncestor<ListBox>();
-            FrameworkElement item1 = null;
-            foreach (var vvv in li.Items)
+            var listBox = item.GetVisualAncestor<ListBox>();
+            FrameworkElement partner = null;
+            foreach (var entry in listBox.Items)
             {
                 // The entry held as this item's DataContext is skipped, so an item never pairs
                 // with itself.
-                if (typeof(Control).IsAssignableFrom(vvv.GetType()) && (object)(Control)vvv != item.DataContext)
+                if (typeof(Control).IsAssignableFrom(entry.GetType()) && entry != item.DataContext)
                 {
-                    item1 = (Control)vvv;
+                    partner = (Control)entry;
                     break;
                 }
             }
-            if (item1 != null)
+            if (partner != null)
             {
-                var recore = item1.GetVisualAncestor<ListBoxItem>();
-                item.SetValue(PropertyManager.AnotherIsExpandedProperty, recore.GetValue(PropertyManager.IsExpandedProperty));
-                recore.SetValue(PropertyManager.AnotherIsExpandedProperty, item.GetValue(PropertyManager.IsExpandedProperty));
+                var partnerItem = partner.GetVisualAncestor<ListBoxItem>();
+                item.SetValue(PropertyManager.AnotherIsExpandedProperty, partnerItem.GetValue(PropertyManager.IsExpandedProperty));
+                partnerItem.SetValue(PropertyManager.AnotherIsExpandedProperty, item.GetValue(PropertyManager.IsExpandedProperty));
+
             }
             else
             {

@@ -409,7 +409,6 @@ namespace TalviTra
                         // click.
                         Dispatcher.InvokeAsync(() =>
                         {
-                            var sss = ee.OriginalSource as StateButton;
                             var vm = (this.DataContext as MainWindowViewModel);
                             var buttonState = vm.ToggleLiveChatState;
                             Task.Factory.StartNew(() =>

@@ -54,7 +54,7 @@ namespace TalviTra.IndexPages
                         });
                         // This call blocks the worker thread until the server answers. Exceptions
                         // it throws are shown to the user and logged in the catch block.
-                        var temp = WebRequestHelper.PostJson("/user/findPwd", data);
+                        var reply = WebRequestHelper.PostJson("/user/findPwd", data);
                         os_btn.Dispatcher.Invoke(() =>
                         {
                             os_btn.SetValue(PropertyManager.IsVerifyBoxCommandExcutedProperty, true);
@@ -62,9 +62,9 @@ namespace TalviTra.IndexPages
                         // The reply has one of two shapes. An app-level reply has "code" and
                         // "message", where "200" means success; an error reply has "status" and
                         // "error". A null reply, or one with neither key, shows nothing.
-                        if (temp?.ContainsKey("code") ?? false)
+                        if (reply?.ContainsKey("code") ?? false)
                         {
-                            if (temp["code"].ToString().Equals("200"))
+                            if (reply["code"].ToString().Equals("200"))
                             {
                                 this.Dispatcher.Invoke(() =>
                                 {
@@ -75,20 +75,20 @@ namespace TalviTra.IndexPages
                             {
                                 this.Dispatcher.Invoke(() =>
                                 {
-                                    return MessageBox.Show(string.Format("code:{0}\nmessage:{1}", temp["code"], temp["message"]));
+                                    return MessageBox.Show(string.Format("code:{0}\nmessage:{1}", reply["code"], reply["message"]));
                                 });
                             }
                         }
-                        else if (temp?.ContainsKey("status") ?? false)
+                        else if (reply?.ContainsKey("status") ?? false)
                         {
                             this.Dispatcher.Invoke(() =>
                             {
-                                return MessageBox.Show(string.Format("status:{0}\nerror:{1}", temp["status"], temp["error"]));
+                                return MessageBox.Show(string.Format("status:{0}\nerror:{1}", reply["status"], reply["error"]));
                             });
 
                             // Only the status/error shape is logged; an app-level code other than
                             // 200 is only shown to the user.
-                            App.Logger.Error(temp);
+                            App.Logger.Error(reply);
                         }
                     }
                     catch (Exception ex)
@@ -108,9 +108,9 @@ namespace TalviTra.IndexPages
             // is deferred to Loaded priority.
             this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Loaded, new Action(() =>
             {
-                var mg = Window.GetWindow(this).DataContext as PermisViewModel;
+                var pvm = Window.GetWindow(this).DataContext as PermisViewModel;
                 //绑定当前界面的viewmodel
-                this.DataContext = mg.ClientInfo;
+                this.DataContext = pvm.ClientInfo;
             }));
 
             // This binding has no can-execute handler, so sending a code is always enabled.
@@ -136,30 +136,30 @@ namespace TalviTra.IndexPages
                             os_btn.SetValue(PropertyManager.IsVerifyBoxCommandExcutedProperty, false);
                             //开始运行
                         });
-                        var temp = WebRequestHelper.PostJson("/user/sendFindPwdCode", data);
+                        var reply = WebRequestHelper.PostJson("/user/sendFindPwdCode", data);
                         os_btn.Dispatcher.Invoke(() =>
                         {
                             os_btn.SetValue(PropertyManager.IsVerifyBoxCommandExcutedProperty, true);
                         });
-                        if (temp?.ContainsKey("code") ?? false)
+                        if (reply?.ContainsKey("code") ?? false)
                         {
                             // A successful send shows nothing; only failures produce a dialog.
-                            if (!temp["code"].ToString().Equals("200"))
+                            if (!reply["code"].ToString().Equals("200"))
                             {
                                 this.Dispatcher.Invoke(() =>
                                 {
-                                    return MessageBox.Show(string.Format("code:{0}\nmessage:{1}", temp["code"], temp["message"]));
+                                    return MessageBox.Show(string.Format("code:{0}\nmessage:{1}", reply["code"], reply["message"]));
                                 });
                             }
                         }
-                        else if (temp?.ContainsKey("status") ?? false)
+                        else if (reply?.ContainsKey("status") ?? false)
                         {
                             this.Dispatcher.Invoke(() =>
                             {
-                                return MessageBox.Show(string.Format("status:{0}\nerror:{1}", temp["status"], temp["error"]));
+                                return MessageBox.Show(string.Format("status:{0}\nerror:{1}", reply["status"], reply["error"]));
                             });
 
-                            App.Logger.Error(temp);
+                            App.Logger.Error(reply);
                         }
                     }
                     catch (Exception ex)
@@ -186,20 +186,20 @@ namespace TalviTra.IndexPages
             var expPhoneNo = this.textPhoneNo.GetBindingExpression(ComboBox.TextProperty);
             var expVerificationCode = this.textVerificationCode.GetBindingExpression(TextBox.TextProperty);
             var expPassword = this.textPassword.GetBindingExpression(PasswordBoxAssistant.BoundPasswordProperty);
-            var isvail = ((!expPhoneNo.HasError || !expPhoneNo.HasValidationError)
+            var isValid = ((!expPhoneNo.HasError || !expPhoneNo.HasValidationError)
                             && (!expVerificationCode.HasError || !expVerificationCode.HasValidationError)
                             && (!expPassword.HasError || !expPassword.HasValidationError));
-            var isValueExit = false;
+            var isValueMissing = false;
             // While the DataContext is still null, only the binding check decides the result.
-            if (isvail && this.DataContext != null)
+            if (isValid && this.DataContext != null)
             {
                 var vm = this.DataContext as ClientInfoViewModel;
-                isValueExit = string.IsNullOrEmpty(vm.PhoneNo)
+                isValueMissing = string.IsNullOrEmpty(vm.PhoneNo)
                                 || string.IsNullOrEmpty(vm.VerificationCode)
                                 || string.IsNullOrEmpty(vm.Password)
                                 || !vm.IsAgree;
             }
-            e.CanExecute = isvail && !isValueExit;
+            e.CanExecute = isValid && !isValueMissing;
             return;
         }
 

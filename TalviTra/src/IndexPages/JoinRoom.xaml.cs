@@ -98,8 +98,8 @@ namespace TalviTra.IndexPages
             bool emptyinfo = false;
             if (hasExpression && this.DataContext != null)
             {
-                TalviTra.ViewModel.RoomInfoViewModel vmodle = this.DataContext as TalviTra.ViewModel.RoomInfoViewModel;
-                emptyinfo = String.IsNullOrEmpty(vmodle.RoomId) || String.IsNullOrEmpty(vmodle.RoomPassword) || String.IsNullOrEmpty(vmodle.NickName);
+                TalviTra.ViewModel.RoomInfoViewModel viewModel = this.DataContext as TalviTra.ViewModel.RoomInfoViewModel;
+                emptyinfo = String.IsNullOrEmpty(viewModel.RoomId) || String.IsNullOrEmpty(viewModel.RoomPassword) || String.IsNullOrEmpty(viewModel.NickName);
             }
             e.CanExecute = (hasExpression && !emptyinfo);
         }
@@ -133,23 +133,23 @@ namespace TalviTra.IndexPages
             {
                 Task.Factory.StartNew(() =>
                 {
-                    string key2 = "JoinRoomHandler";
+                    string key = "JoinRoomHandler";
                     #region 登录超时记录
                     {
-                        var token = (Application.Current as App).KTokenSource[key2] = new CancellationTokenSource();
-                        (Application.Current as App).KTokenSourceCounter[key2] = 0;
+                        (Application.Current as App).KTokenSource[key] = new CancellationTokenSource();
+                        (Application.Current as App).KTokenSourceCounter[key] = 0;
                         Task.Run(() =>
                         {
-                            App.StartWaiting(key2, 30);
+                            App.StartWaiting(key, 30);
 
-                            if ((Application.Current as App).KTokenSource.ContainsKey(key2) && !(Application.Current as App).KTokenSource[key2].IsCancellationRequested)
+                            if ((Application.Current as App).KTokenSource.ContainsKey(key) && !(Application.Current as App).KTokenSource[key].IsCancellationRequested)
                             {
-                                (Application.Current as App).KTokenSource[key2].Cancel();
-                                (Application.Current as App).KTokenSource.Remove(key2);
+                                (Application.Current as App).KTokenSource[key].Cancel();
+                                (Application.Current as App).KTokenSource.Remove(key);
 
                                 this.Dispatcher.Invoke(() =>
                                 {
-                                    App.LogTimeOut(null, key2);
+                                    App.LogTimeOut(null, key);
                                     buttonJoin.IsEnabled = true;
                                     ring.Visibility = Visibility.Collapsed;
                                 });
@@ -162,13 +162,13 @@ namespace TalviTra.IndexPages
                     try
                     {
                         GalviRia.Instance.joinRoom(roomid, password, nickname, true, true);
-                        if ((Application.Current as App).KTokenSource.TryGetValue(key2, out var source)) source.Cancel();
+                        if ((Application.Current as App).KTokenSource.TryGetValue(key, out var source)) source.Cancel();
                     }
                     catch (Exception ex)
                     {
                         this.Dispatcher.Invoke(() =>
                         {
-                            App.LogTimeOut(ex, key2);
+                            App.LogTimeOut(ex, key);
 
                         });
                         return;
@@ -205,7 +205,7 @@ namespace TalviTra.IndexPages
 
                                 try
                                 {
-                                    var token = (Application.Current as App).KTokenSource[key] = new CancellationTokenSource();
+                                    (Application.Current as App).KTokenSource[key] = new CancellationTokenSource();
                                     (Application.Current as App).KTokenSourceCounter[key] = 0;
                                     Task.Run(() =>
                                     {
@@ -226,10 +226,10 @@ namespace TalviTra.IndexPages
 
                                     #endregion
 
-                                    double v = SettingManager.ReadSetting("AudioInputVolume", 0.5);
-                                    GalviRiaCLI.GalviRia.Instance.setAudioInVolume(v);
-                                    double o1 = SettingManager.ReadSetting("AudioOutVolumue", 0.5);
-                                    GalviRiaCLI.GalviRia.Instance.setAudioOutVolume(o1);
+                                    double inVolume = SettingManager.ReadSetting("AudioInputVolume", 0.5);
+                                    GalviRiaCLI.GalviRia.Instance.setAudioInVolume(inVolume);
+                                    double outVolume = SettingManager.ReadSetting("AudioOutVolumue", 0.5);
+                                    GalviRiaCLI.GalviRia.Instance.setAudioOutVolume(outVolume);
 
                                     if ((Application.Current as App).KTokenSource.TryGetValue(key, out var source)) source.Cancel();//成功操作，取消计时超时记录
                                 }
@@ -256,7 +256,7 @@ namespace TalviTra.IndexPages
                                     GalviRiaCLI.GalviRia.Instance.onLogout += mw.Instance_onLogout;
                                     GalviRiaCLI.GalviRia.Instance.onReconnecting += mw.Instance_onReconnecting;
                                     IntPtr hwndHost = new WindowInteropHelper(mw).EnsureHandle();
-                                    GalviRiaCLI.GalviRia.Instance.initialize(hwndHost, "your-appKey", "your-appSecret");
+                                    GalviRiaCLI.GalviRia.Instance.initialize(hwndHost, App.appKey, App.appSecret);
                                     GalviRiaCLI.GalviRia.Instance.connectMediaServer();
                                     mw.Display();
 

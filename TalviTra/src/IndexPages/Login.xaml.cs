@@ -46,8 +46,8 @@ namespace TalviTra.IndexPages
             bool emptyinfo = false;
             if (hasExpression && this.DataContext != null)
             {
-                TalviTra.ViewModel.ClientInfoViewModel vmodle = this.DataContext as TalviTra.ViewModel.ClientInfoViewModel;
-                emptyinfo = String.IsNullOrEmpty(vmodle.Password) || String.IsNullOrEmpty(vmodle.PhoneNo);
+                TalviTra.ViewModel.ClientInfoViewModel viewModel = this.DataContext as TalviTra.ViewModel.ClientInfoViewModel;
+                emptyinfo = String.IsNullOrEmpty(viewModel.Password) || String.IsNullOrEmpty(viewModel.PhoneNo);
             }
             e.CanExecute = (hasExpression && !emptyinfo);
         }
@@ -58,26 +58,26 @@ namespace TalviTra.IndexPages
             var vm = this.DataContext as ViewModel.ClientInfoViewModel;
             System.Threading.Tasks.Task.Run(() =>
             {
-                var r = Commons.WebRequestHelper.PostJson("/user/login", new Dictionary<string, object>()
+                var reply = Commons.WebRequestHelper.PostJson("/user/login", new Dictionary<string, object>()
             {
                 { "username" ,vm.PhoneNo},
                 { "password" ,vm.Password},
             });
                 this.Dispatcher.Invoke(() =>
                 {
-                    if (Convert.ToInt32(r["code"]) != 0)
+                    if (Convert.ToInt32(reply["code"]) != 0)
                     {
-                        MessageBox.Show((string)r["msg"]);
+                        MessageBox.Show((string)reply["msg"]);
                         return;
                     }
-                    vm.UserRead(((JObject)r["data"]).ToObject<module.UserAuth.TokenKeepResp>());
+                    vm.UserRead(((JObject)reply["data"]).ToObject<module.UserAuth.TokenKeepResp>());
 
                     var api = APIFactory<IVenueClient>.GetAPIFromConfig();
                     var idreq = new module.IMModule.IdGenerateReq() {
-                        username = ((JObject)r["data"]).ToObject<module.UserAuth.TokenKeepResp>().username
+                        username = ((JObject)reply["data"]).ToObject<module.UserAuth.TokenKeepResp>().username
                     };
-                    var idr = api.IdGenerate(idreq);
-                    String identify = idr.data;
+                    var idResponse = api.IdGenerate(idreq);
+                    String identify = idResponse.data;
                     System.Threading.Tasks.Task.Run(() => TaskLoginIM(identify));
 
                     ((App)App.Current).mainwindow.Show();
@@ -92,14 +92,14 @@ namespace TalviTra.IndexPages
         {
             var curDir = System.AppDomain.CurrentDomain.BaseDirectory;
 
-            TLSSigAPIv2 api2 = new TLSSigAPIv2(1400000000, "your-secret-key");
+            TLSSigAPIv2 sigApi = new TLSSigAPIv2(1400000000, "your-secret-key");
             var cfg = new { log_file_path = curDir, cache_data_path = curDir };
             IMHelper.TIMInit(1400000000L, JsonConvert.SerializeObject(cfg));//不要使用App.cs里面的SDKAppID,不知道为什么会闪退
             IMHelper.TIMAddRecvNewMsgCallback(App.TIMRecvNewMsgCallbackEvent);
             App.TIMCommCallbackEvent_Login += (code, desc, json, userData) => {
                 this.Dispatcher.Invoke(() => System.Windows.MessageBox.Show($"IM登录成功 Code:{code}"));
             };
-            IMHelper.TIMLogin(identify, api2.GenSig(identify, 3600 * 24 * 180), App.TIMCommCallbackEvent_Login);
+            IMHelper.TIMLogin(identify, sigApi.GenSig(identify, 3600 * 24 * 180), App.TIMCommCallbackEvent_Login);
         }
 
         private void HistoryList_SelectionChanged(object sender, SelectionChangedEventArgs e)
