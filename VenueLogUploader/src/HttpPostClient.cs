@@ -32,12 +32,11 @@ namespace VenueLogUploader
                 if (actualLen == 0) { return ""; }
 
                 form.Add(new ByteArrayContent(buffer), "files", "logfile.txt");
-                String respStr = client.PostAsync(url, form).Result.Content.ReadAsStringAsync().Result;
-                return respStr;
+                return client.PostAsync(url, form).Result.Content.ReadAsStringAsync().Result;
             }
         }
 
-        public static String PostLogFile2(String filePath)
+        public static String PostLogFileStreamed(String filePath)
         {
             using (HttpClient client = new HttpClient())
             using (MultipartFormDataContent form = new MultipartFormDataContent())
@@ -48,8 +47,7 @@ namespace VenueLogUploader
                 // The stream is read while the request is sent, so the file is never held whole in
                 // memory; disposing the form disposes its stream content and the file with it.
                 form.Add(new StreamContent(fs), "files", "logfile.txt");
-                String respStr = client.PostAsync(url, form).Result.Content.ReadAsStringAsync().Result;
-                return respStr;
+                return client.PostAsync(url, form).Result.Content.ReadAsStringAsync().Result;
             }
         }
     }

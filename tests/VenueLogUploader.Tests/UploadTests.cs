@@ -67,7 +67,7 @@ namespace VenueLogUploader.Tests
         public void StreamedUploadStoresTheWholeFile()
         {
             string path = WriteLog(300 * 1024);
-            string reply = HttpPostClient.PostLogFile2(path);
+            string reply = HttpPostClient.PostLogFileStreamed(path);
             Assert.Equal(300 * 1024, (int)JObject.Parse(reply)["bytes"]);
             Assert.Equal(File.ReadAllBytes(path), Stored(reply));
             Released(path);

@@ -114,8 +114,8 @@ namespace TalviTra.Commons
             WebRequest request = WebRequest.Create(api);
 
             request.Method = "POST";
-            string data1 = data;
-            byte[] byteArray = Encoding.UTF8.GetBytes(data1);
+            byte[] byteArray = Encoding.UTF8.GetBytes(data);
+
             request.ContentType = "application/json";
 
             // Must be the byte count, not the character count. The nickname "昵称" is 2 characters
@@ -156,11 +156,11 @@ namespace TalviTra.Commons
             string str = WebRequestHelper.PostJson(route, JsonConvert.SerializeObject(data));
             // With None, a "$type" key in the response stays plain data and is not treated as a
             // type directive.
-            var item = JsonConvert.DeserializeObject<Dictionary<string, object>>(str, new JsonSerializerSettings()
+            return JsonConvert.DeserializeObject<Dictionary<string, object>>(str, new JsonSerializerSettings()
             {
                 TypeNameHandling = TypeNameHandling.None
             });
-            return item;
+
         }
 
     }
