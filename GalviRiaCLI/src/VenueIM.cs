@@ -97,7 +97,7 @@ namespace GalviRiaCLI
             // bytes plus a 0, so 4 bytes.
             ret = System.Runtime.InteropServices.Marshal.AllocHGlobal(bytes.Length + 1); //Allocate a byte
             System.Runtime.InteropServices.Marshal.Copy(bytes, 0, ret, bytes.Length);
-            System.Runtime.InteropServices.Marshal.WriteByte(ret, bytes.Length, (byte)0);  //write to position of byte
+            System.Runtime.InteropServices.Marshal.WriteByte(ret, bytes.Length, 0);  //write to position of byte
             return ret;
         }
 

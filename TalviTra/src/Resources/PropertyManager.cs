@@ -388,7 +388,7 @@ namespace TalviTra.Resources
         /// </summary>
         private static void OnSetIsExpandedChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (!(d as ListBoxItem != null))
+            if (!(d is ListBoxItem))
                 throw new Exception("ListBoxItemAnotherIsExpandedConverter:the value is not ListBoxItem");
 
             var currentItem = d as ListBoxItem;

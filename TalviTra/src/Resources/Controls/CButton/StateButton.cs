@@ -63,7 +63,8 @@ namespace TalviTra.Resources.Controls.CButton
                 // SingleOrDefault throws when two Parameters share the same TheState, and it
                 // returns null when none matches. Either case lands in the catch, so the method
                 // returns 1 and leaves the button unchanged.
-                Parameter defaultValue = StateControl?.Parameters?.SingleOrDefault(x => x.TheState == state); ;
+                Parameter defaultValue = StateControl?.Parameters?.SingleOrDefault(x => x.TheState == state);
+
                 if (this.StateControl != null)
                 {
                     // When no state matches, defaultValue is null and this line throws. That is
@@ -73,10 +74,10 @@ namespace TalviTra.Resources.Controls.CButton
                     // Template parts are looked up on every call rather than cached, so a
                     // re-applied template is picked up. A part missing from the template is simply
                     // skipped.
-                    Image Part_Image = (this.Template?.FindName("Part_Image", this) as Image) as Image,//普通状态
-                    Part_Image_Alter = (this.Template?.FindName("Part_Image_Alter", this) as Image) as Image;//鼠标经过态
+                    Image Part_Image = this.Template?.FindName("Part_Image", this) as Image,//普通状态
+                    Part_Image_Alter = this.Template?.FindName("Part_Image_Alter", this) as Image;//鼠标经过态
 
-                    TextBlock Part_Text = (this.Template?.FindName("Part_Text", this) as TextBlock) as TextBlock;
+                    TextBlock Part_Text = this.Template?.FindName("Part_Text", this) as TextBlock;
 
                     // The command is replaced together with the visuals, so clicking always runs
                     // the command of the state currently shown.
@@ -129,7 +130,7 @@ namespace TalviTra.Resources.Controls.CButton
         /// </summary>
         public object CurrentState
         {
-            get { return (object)GetValue(CurrentStateProperty); }
+            get { return GetValue(CurrentStateProperty); }
             set { SetValue(CurrentStateProperty, value); }
         }
 
@@ -198,7 +199,7 @@ namespace TalviTra.Resources.Controls.CButton
         }
         public static object GetNotice(DependencyObject obj)
         {
-            return (object)obj.GetValue(NoticeProperty);
+            return obj.GetValue(NoticeProperty);
         }
 
         public static void SetNotice(DependencyObject obj, object value)
