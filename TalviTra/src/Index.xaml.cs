@@ -36,20 +36,20 @@ namespace TalviTra
 
         private bool CheckNewVersion(string exeVersion, string onlineVersion)
         {
-            string[] arr1 = exeVersion.Split('.');
-            string[] arr2 = onlineVersion.Split('.');
-            if(arr2.Length<4)
+            string[] exeParts = exeVersion.Split('.');
+            string[] onlineParts = onlineVersion.Split('.');
+            if(onlineParts.Length<4)
                 return false;
-            int minLen = Math.Min(arr1.Length, arr2.Length);
+            int minLen = Math.Min(exeParts.Length, onlineParts.Length);
             for (int i = 0; i < minLen; i++)
             {
                 try
                 {
-                    int a1 = int.Parse(arr1[i]);
-                    int a2 = int.Parse(arr2[i]);
-                    if (a2 > a1)
+                    int exePart = int.Parse(exeParts[i]);
+                    int onlinePart = int.Parse(onlineParts[i]);
+                    if (onlinePart > exePart)
                         return true;
-                    else if (a2 < a1)
+                    else if (onlinePart < exePart)
                         return false;
                 }
                 catch
@@ -128,7 +128,7 @@ namespace TalviTra
                             
                     });
                     GalviRia.Instance.getCurrentVersion(out download, out version);
-                    if ((Application.Current as App).KTokenSource.TryGetValue("getCurrentVersion", out var source)) source.Cancel();
+                    if ((Application.Current as App).KTokenSource.TryGetValue(key, out var source)) source.Cancel();
                 }
                 catch (Exception ex)
                 {

@@ -90,8 +90,8 @@ namespace TalviTra.Controls
                        
                         SolidColorBrush backgroundBrush =new SolidColorBrush((Color)ColorConverter.ConvertFromString("#1E000000"));
 
-                        Pen pen2 = new System.Windows.Media.Pen(new SolidColorBrush(System.Windows.Media.Colors.Yellow), 0);
-                        drawingContext.DrawRoundedRectangle(backgroundBrush, pen2, textrect, 2,2);
+                        Pen borderPen = new System.Windows.Media.Pen(new SolidColorBrush(System.Windows.Media.Colors.Yellow), 0);
+                        drawingContext.DrawRoundedRectangle(backgroundBrush, borderPen, textrect, 2,2);
 
 
                         if (userHubCLI.videoEnable)
